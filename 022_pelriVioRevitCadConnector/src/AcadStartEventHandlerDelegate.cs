@@ -1,0 +1,4 @@
+namespace pelriVio.Revit.CadConnector
+{
+    internal delegate void AcadStartEventHandlerDelegate(object stateInfo, bool timedOut);
+}

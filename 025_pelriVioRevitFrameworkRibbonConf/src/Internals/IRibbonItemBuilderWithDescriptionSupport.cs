@@ -1,0 +1,6 @@
+namespace pelriVio.Revit.Framework.Ribbon.Configuration.Internals;
+
+public interface IRibbonItemBuilderWithDescriptionSupport<out TImpl>
+{
+    TImpl WithDescription(string description);
+}
