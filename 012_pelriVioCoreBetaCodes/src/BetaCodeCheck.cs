@@ -1,4 +1,3 @@
-using pelriVio.Core.BetaCodes.Abstractions;
 using pelriVio.Core.DependencyInjection;
 using System;
 
