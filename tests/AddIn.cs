@@ -10,11 +10,24 @@ namespace pelriVio.Tests;
 /// </summary>
 internal static class AddIn
 {
+    /// <summary>
+    /// The user's application data folder of this test run (the configuration file and preferences live there).
+    /// </summary>
+    public static readonly string AppData = Directory.CreateTempSubdirectory("pelriVio-tests-").FullName;
+
     private static readonly Lazy<bool> Registered = new(() =>
     {
-        pelriVio.Core.DependencyInjection.Locator.Instance.RegisterAssemblies(typeof(pelriVio.Core.BetaCodes.BetaCodeService).Assembly);
+        pelriVio.Core.DependencyInjection.Locator.Instance.RegisterAssemblies(
+            typeof(pelriVio.Core.BetaCodes.BetaCodeService).Assembly,
+            typeof(pelriVio.Core.Configuration.ConfigVariableManager).Assembly);
         return true;
     });
+
+    static AddIn()
+    {
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", AppData);
+        Environment.SetEnvironmentVariable("APPDATA", AppData);
+    }
 
     public static ILocator Locator => EnsureRegistered();
 
