@@ -24,7 +24,7 @@ namespace pelriVio.BCF
 			this.bitmapSerializer_ = bitmapSerializer;
 		}
 
-		public MarkupContainer(IBitmapSerializer bitmapSerializer = null) : this(null, bitmapSerializer)
+		public MarkupContainer(IBitmapSerializer bitmapSerializer = null) : this((IEnumerable<Markup>)null, bitmapSerializer)
 		{
 		}
 
@@ -185,9 +185,8 @@ namespace pelriVio.BCF
 					foreach (var issue in Issues)
 					{
 						if (issue == null) continue;
-						// Topic.Index follows position in Issues, but issueCounter is never
-						// incremented, so every topic gets 0.
-						issue.Topic.Index = issueCounter;
+						// Topic.Index follows position in Issues.
+						issue.Topic.Index = issueCounter++;
 						issue.Topic.IndexSpecified = true;
 
 						var issueGuid = new Guid();
