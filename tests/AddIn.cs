@@ -20,7 +20,8 @@ internal static class AddIn
         pelriVio.Core.DependencyInjection.Locator.Instance.RegisterAssemblies(
             typeof(pelriVio.Core.BetaCodes.BetaCodeService).Assembly,
             typeof(pelriVio.Core.Configuration.ConfigVariableManager).Assembly,
-            typeof(pelriVio.Core.Localization.TranslationManager).Assembly);
+            typeof(pelriVio.Core.Localization.TranslationManager).Assembly,
+            typeof(pelriVio.Core.Help.HelpManager).Assembly);
         return true;
     });
 
