@@ -561,6 +561,13 @@ public class Logger
   {
     Module1.LOGGERPURGELOGFILES(Module1.CLogger_GetLogger(Module1.UmanagedLoggerIndToLoggerPtr(this.nLoggerInd_)), nDays);
   }
+  /// <summary>
+  /// Writes a line through the global logger (index 0); nothing is written while it is stopped.
+  /// </summary>
+  public static unsafe void WriteGlobal(string source, string message)
+  {
+    Module1.LOGGERWRITE(Module1.CLogger_GetLogger(Module1.UmanagedLoggerIndToLoggerPtr(0)), source, message);
+  }
 }
 
 }
