@@ -1,0 +1,310 @@
+// Stand-in for the Revit API (Autodesk.Revit.UI, .UI.Events, .UI.Selection, .ApplicationServices)
+// and the updater and failure types of Autodesk.Revit.DB. The host raises the application's
+// events and runs the queued external events, as Revit does when idle; picks are answered from
+// a queue the host fills, an empty entry being a cancelled pick.
+namespace Autodesk.Revit.DB
+{
+    public class AddInId
+    {
+        public AddInId(Guid value) => Value = value;
+        public Guid Value { get; }
+        public Guid GetGUID() => Value;
+    }
+
+    public class UpdaterId
+    {
+        public UpdaterId(AddInId addInId, Guid updaterGuid)
+        {
+            AddInId = addInId;
+            UpdaterGuid = updaterGuid;
+        }
+
+        public AddInId AddInId { get; }
+        public Guid UpdaterGuid { get; }
+    }
+
+    public enum ChangePriority
+    {
+        Annotations = 13,
+    }
+
+    public class UpdaterData
+    {
+        /// <summary>stand-in: the document and the elements an updater is told about.</summary>
+        public UpdaterData(Document document, ICollection<ElementId> modifiedElementIds)
+        {
+            Document = document;
+            ModifiedElementIds = modifiedElementIds;
+        }
+
+        private Document Document { get; }
+        private ICollection<ElementId> ModifiedElementIds { get; }
+        public Document GetDocument() => Document;
+        public ICollection<ElementId> GetModifiedElementIds() => ModifiedElementIds;
+    }
+
+    public interface IUpdater
+    {
+        void Execute(UpdaterData data);
+        string GetAdditionalInformation();
+        ChangePriority GetChangePriority();
+        UpdaterId GetUpdaterId();
+        string GetUpdaterName();
+    }
+
+    public enum FailureResolutionType
+    {
+        Invalid = -1,
+        Default,
+        MoveElements,
+        SetValue,
+        FixElements,
+        UnlockConstraints,
+        ShowElements,
+        CreateElements,
+        DeleteElements,
+        DetachElements,
+    }
+
+    public class FailureMessageAccessor
+    {
+        private readonly List<FailureResolutionType> resolutions_;
+
+        /// <summary>stand-in: a failure message offering the given resolutions.</summary>
+        public FailureMessageAccessor(IEnumerable<FailureResolutionType> resolutions) => resolutions_ = resolutions.ToList();
+
+        public FailureResolutionType CurrentResolutionType { get; private set; } = FailureResolutionType.Invalid;
+        public bool HasResolutions() => resolutions_.Count > 0;
+        public bool HasResolutionOfType(FailureResolutionType type) => resolutions_.Contains(type);
+        public void SetCurrentResolutionType(FailureResolutionType resolutionType)
+        {
+            if (!HasResolutionOfType(resolutionType))
+                throw new ArgumentException("The failure has no resolution of that type.", nameof(resolutionType));
+            CurrentResolutionType = resolutionType;
+        }
+    }
+}
+
+namespace Autodesk.Revit.ApplicationServices
+{
+    using Autodesk.Revit.DB;
+    using Autodesk.Revit.DB.Events;
+
+    public class ControlledApplication
+    {
+        public event EventHandler<DocumentOpenedEventArgs> DocumentOpened;
+        public event EventHandler<DocumentClosingEventArgs> DocumentClosing;
+
+        /// <summary>stand-in: raised by the host as Revit raises them.</summary>
+        public void RaiseDocumentOpened(Document document) => DocumentOpened?.Invoke(this, new DocumentOpenedEventArgs(document));
+        public void RaiseDocumentClosing(Document document) => DocumentClosing?.Invoke(this, new DocumentClosingEventArgs(document));
+    }
+}
+
+namespace Autodesk.Revit.UI
+{
+    using Autodesk.Revit.ApplicationServices;
+    using Autodesk.Revit.DB;
+    using Autodesk.Revit.UI.Events;
+
+    public enum Result
+    {
+        Failed = -1,
+        Succeeded = 0,
+        Cancelled = 1,
+    }
+
+    public interface IExternalApplication
+    {
+        Result OnStartup(UIControlledApplication application);
+        Result OnShutdown(UIControlledApplication application);
+    }
+
+    public class UIControlledApplication
+    {
+        public ControlledApplication ControlledApplication { get; } = new();
+        public AddInId ActiveAddInId { get; set; } = new(Guid.NewGuid());
+
+        public event EventHandler<ViewActivatedEventArgs> ViewActivated;
+
+        /// <summary>stand-in: raised by the host when a view becomes active.</summary>
+        public void RaiseViewActivated(View previousView, View currentView)
+            => ViewActivated?.Invoke(this, new ViewActivatedEventArgs(currentView.Document, previousView, currentView));
+    }
+
+    public class UIApplication
+    {
+        public UIDocument ActiveUIDocument { get; set; }
+
+        public IntPtr MainWindowHandle { get; set; }
+    }
+
+    public class UIDocument
+    {
+        public UIDocument(Document document)
+        {
+            Document = document;
+            Selection = new Autodesk.Revit.UI.Selection.Selection(document);
+        }
+
+        public Document Document { get; }
+        public Autodesk.Revit.UI.Selection.Selection Selection { get; }
+        public View ActiveView
+        {
+            get => Document.ActiveView;
+            set => Document.ActiveView = value;
+        }
+
+        public View ActiveGraphicalView => Document.ActiveView;
+    }
+
+    public interface IExternalEventHandler
+    {
+        void Execute(UIApplication app);
+        string GetName();
+    }
+
+    public enum ExternalEventRequest
+    {
+        Accepted,
+        Pending,
+        Denied,
+        TimedOut,
+    }
+
+    public class ExternalEvent
+    {
+        private static readonly Queue<ExternalEvent> raised_ = new();
+        private readonly IExternalEventHandler handler_;
+
+        private ExternalEvent(IExternalEventHandler handler) => handler_ = handler;
+
+        public static ExternalEvent Create(IExternalEventHandler handler) => new(handler);
+
+        /// <summary>
+        /// Queues the handler; it runs when the host runs the pending events.
+        /// </summary>
+        public ExternalEventRequest Raise()
+        {
+            lock (raised_)
+            {
+                if (raised_.Contains(this))
+                    return ExternalEventRequest.Pending;
+                raised_.Enqueue(this);
+                return ExternalEventRequest.Accepted;
+            }
+        }
+
+        /// <summary>stand-in: runs the raised events, as Revit does when it is idle; the count run.</summary>
+        public static int RunPending(UIApplication application)
+        {
+            var count = 0;
+            while (true)
+            {
+                ExternalEvent next;
+                lock (raised_)
+                {
+                    if (!raised_.TryDequeue(out next))
+                        return count;
+                }
+
+                next.handler_.Execute(application);
+                count++;
+            }
+        }
+    }
+
+    public class AddInCommandBinding
+    {
+        public event EventHandler<BeforeExecutedEventArgs> BeforeExecuted;
+
+        /// <summary>stand-in: raised by the host before the bound command runs.</summary>
+        public void RaiseBeforeExecuted(Document document) => BeforeExecuted?.Invoke(this, new BeforeExecutedEventArgs(document));
+    }
+}
+
+namespace Autodesk.Revit.UI.Events
+{
+    using Autodesk.Revit.DB;
+
+    public class ViewActivatedEventArgs : EventArgs
+    {
+        public ViewActivatedEventArgs(Document document, View previousActiveView, View currentActiveView)
+        {
+            Document = document;
+            PreviousActiveView = previousActiveView;
+            CurrentActiveView = currentActiveView;
+        }
+
+        public Document Document { get; }
+        public View PreviousActiveView { get; }
+        public View CurrentActiveView { get; }
+    }
+
+    public class BeforeExecutedEventArgs : EventArgs
+    {
+        public BeforeExecutedEventArgs(Document document) => ActiveDocument = document;
+        public Document ActiveDocument { get; }
+        public bool Cancel { get; set; }
+    }
+
+    public class ComboBoxCurrentChangedEventArgs : EventArgs
+    {
+    }
+
+    public class ComboBoxDropDownOpenedEventArgs : EventArgs
+    {
+    }
+
+    public class ComboBoxDropDownClosedEventArgs : EventArgs
+    {
+    }
+}
+
+namespace Autodesk.Revit.UI.Selection
+{
+    using Autodesk.Revit.DB;
+
+    public enum ObjectType
+    {
+        Nothing = 0,
+        Element = 1,
+        PointOnElement = 2,
+        Edge = 3,
+        Face = 4,
+        LinkedElement = 5,
+    }
+
+    public interface ISelectionFilter
+    {
+        bool AllowElement(Element elem);
+        bool AllowReference(Reference reference, XYZ position);
+    }
+
+    public class Selection
+    {
+        private readonly Document document_;
+        private ICollection<ElementId> selected_ = new List<ElementId>();
+
+        internal Selection(Document document) => document_ = document;
+
+        /// <summary>stand-in: what the user picks next; a null entry cancels that pick.</summary>
+        public Queue<IList<Reference>> Picks { get; } = new();
+
+        public ICollection<ElementId> GetElementIds() => selected_.ToList();
+        public void SetElementIds(ICollection<ElementId> elementIds) => selected_ = elementIds.ToList();
+
+        private IList<Reference> NextPick()
+        {
+            if (!Picks.TryDequeue(out var pick) || pick == null)
+                throw new Autodesk.Revit.Exceptions.OperationCanceledException("The pick was cancelled.");
+            return pick;
+        }
+
+        public Reference PickObject(ObjectType objectType) => NextPick()[0];
+        public Reference PickObject(ObjectType objectType, string statusPrompt) => NextPick()[0];
+
+        public IList<Reference> PickObjects(ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt)
+            => NextPick().Where(r => document_.GetElement(r.ElementId) is { } element && selectionFilter.AllowElement(element)).ToList();
+    }
+}
