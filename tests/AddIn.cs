@@ -1,4 +1,6 @@
+using Autodesk.Revit.UI;
 using pelriVio.Core.DependencyInjection;
+using pelriVio.Revit.Framework;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -6,24 +8,19 @@ using Xunit;
 namespace pelriVio.Tests;
 
 /// <summary>
-/// Registers the product's assemblies with Locator.Instance once, as the add-in's start does.
+/// The add-in, started once as Revit starts it: through its FrameworkController.
 /// </summary>
 internal static class AddIn
 {
     /// <summary>
-    /// The user's application data folder of this test run (the configuration file and preferences live there).
+    /// The user's application data folder of this test run (configuration, preferences and logs live there).
     /// </summary>
     public static readonly string AppData = Directory.CreateTempSubdirectory("pelriVio-tests-").FullName;
 
-    private static readonly Lazy<bool> Registered = new(() =>
-    {
-        pelriVio.Core.DependencyInjection.Locator.Instance.RegisterAssemblies(
-            typeof(pelriVio.Core.BetaCodes.BetaCodeService).Assembly,
-            typeof(pelriVio.Core.Configuration.ConfigVariableManager).Assembly,
-            typeof(pelriVio.Core.Localization.TranslationManager).Assembly,
-            typeof(pelriVio.Core.Help.HelpManager).Assembly);
-        return true;
-    });
+    public static readonly UIControlledApplication Application = new();
+    public static readonly FrameworkController Controller = new();
+
+    private static readonly Lazy<Result> Started = new(() => Controller.OnStartup(Application));
 
     static AddIn()
     {
@@ -31,11 +28,12 @@ internal static class AddIn
         Environment.SetEnvironmentVariable("APPDATA", AppData);
     }
 
-    public static ILocator Locator => EnsureRegistered();
-
-    public static ILocator EnsureRegistered()
+    public static ILocator Locator
     {
-        _ = Registered.Value;
-        return pelriVio.Core.DependencyInjection.Locator.Instance;
+        get
+        {
+            Assert.Equal(Result.Succeeded, Started.Value);
+            return pelriVio.Core.DependencyInjection.Locator.Instance;
+        }
     }
 }

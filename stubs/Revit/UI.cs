@@ -126,10 +126,15 @@ namespace Autodesk.Revit.UI
         public AddInId ActiveAddInId { get; set; } = new(Guid.NewGuid());
 
         public event EventHandler<ViewActivatedEventArgs> ViewActivated;
+        public event EventHandler<SelectionChangedEventArgs> SelectionChanged;
 
         /// <summary>stand-in: raised by the host when a view becomes active.</summary>
         public void RaiseViewActivated(View previousView, View currentView)
             => ViewActivated?.Invoke(this, new ViewActivatedEventArgs(currentView.Document, previousView, currentView));
+
+        /// <summary>stand-in: raised by the host when the user selects other elements.</summary>
+        public void RaiseSelectionChanged(Document document, ICollection<ElementId> selectedElementIds)
+            => SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(document, selectedElementIds));
     }
 
     public class UIApplication
@@ -239,6 +244,21 @@ namespace Autodesk.Revit.UI.Events
         public Document Document { get; }
         public View PreviousActiveView { get; }
         public View CurrentActiveView { get; }
+    }
+
+    public class SelectionChangedEventArgs : EventArgs
+    {
+        private readonly Document document_;
+        private readonly ICollection<ElementId> selected_;
+
+        public SelectionChangedEventArgs(Document document, ICollection<ElementId> selectedElementIds)
+        {
+            document_ = document;
+            selected_ = selectedElementIds;
+        }
+
+        public Document GetDocument() => document_;
+        public ISet<ElementId> GetSelectedElements() => new HashSet<ElementId>(selected_);
     }
 
     public class BeforeExecutedEventArgs : EventArgs

@@ -1,0 +1,40 @@
+// Plays Revit's part for the add-in, and no more: reads the .addin manifest, creates its
+// application class, starts it, opens a small model, raises the events Revit raises, runs the
+// queued external events and shuts the add-in down, printing what happens.
+using System.Reflection;
+using System.Xml.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using pelriVio.Revit.Framework;
+
+var folder = AppContext.BaseDirectory;
+var manifest = XDocument.Load(Path.Combine(folder, "pelriVio.addin")).Root.Element("AddIn");
+var assemblyPath = Path.Combine(folder, manifest.Element("Assembly").Value);
+var className = manifest.Element("FullClassName").Value;
+Console.WriteLine($"manifest: {className} in {Path.GetFileName(assemblyPath)}");
+
+var application = (IExternalApplication)Assembly.LoadFrom(assemblyPath).CreateInstance(className);
+var controlledApplication = new UIControlledApplication();
+FrameworkController.DocumentSwitched += (_, e) => Console.WriteLine($"DocumentSwitched: '{e.PreviousDocument?.Title}' -> '{e.CurrentDocument?.Title}'");
+Console.WriteLine($"OnStartup: {application.OnStartup(controlledApplication)}");
+Console.WriteLine("modules: " + string.Join(", ", pelriVio.Core.DependencyInjection.Locator.Instance
+    .GetExportedValues<IExtensionModuleController>().Select(m => m.GetType().FullName).Order()));
+
+var document = new Document { Title = "Small model", PathName = Path.Combine(folder, "Small model.rvt") };
+var level = document.AddElement(new Level { Name = "Level 0" });
+var plan = document.AddElement(new View { Name = "Level 0 plan" });
+var view3D = document.AddElement(new View3D { Name = "{3D}" });
+document.AddElement(new Wall { Name = "Wall", Width = 0.8, Location = new LocationCurve(Line.CreateBound(XYZ.Zero, new XYZ(20, 0, 0))) });
+document.ActiveView = plan;
+var uiApplication = new UIApplication { ActiveUIDocument = new UIDocument(document) };
+Console.WriteLine($"opened: {document.Title} with {new FilteredElementCollector(document).GetElementCount()} elements");
+
+controlledApplication.ControlledApplication.RaiseDocumentOpened(document);
+controlledApplication.RaiseViewActivated(null, plan);
+document.ActiveView = view3D;
+controlledApplication.RaiseViewActivated(plan, view3D);
+controlledApplication.RaiseSelectionChanged(document, new List<ElementId> { level.Id });
+Console.WriteLine($"external events run: {ExternalEvent.RunPending(uiApplication)}");
+
+controlledApplication.ControlledApplication.RaiseDocumentClosing(document);
+Console.WriteLine($"OnShutdown: {application.OnShutdown(controlledApplication)}");
