@@ -286,10 +286,12 @@ namespace Autodesk.Revit.DB
         public ElementId SurfaceForegroundPatternId { get; private set; } = ElementId.InvalidElementId;
         public Color SurfaceForegroundPatternColor { get; private set; }
         public Color ProjectionLineColor { get; private set; }
+        public int Transparency { get; private set; }
 
         public OverrideGraphicSettings SetSurfaceForegroundPatternId(ElementId fillPatternId) { SurfaceForegroundPatternId = fillPatternId; return this; }
         public OverrideGraphicSettings SetSurfaceForegroundPatternColor(Color color) { SurfaceForegroundPatternColor = color; return this; }
         public OverrideGraphicSettings SetProjectionLineColor(Color color) { ProjectionLineColor = color; return this; }
+        public OverrideGraphicSettings SetSurfaceTransparency(int transparency) { Transparency = transparency; return this; }
     }
 
     public class Color

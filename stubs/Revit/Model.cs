@@ -99,6 +99,7 @@ namespace Autodesk.Revit.DB
 
     public class DirectShape : Element
     {
+        public string ApplicationId { get; set; }
     }
 
     public class ImportInstance : Element
@@ -176,6 +177,10 @@ namespace Autodesk.Revit.DB
     }
 
     public class MEPSystem : Element
+    {
+    }
+
+    public class MEPSystemType : ElementType
     {
     }
 
@@ -356,7 +361,7 @@ namespace Autodesk.Revit.DB.Mechanical
         public ElementId HostElementId { get; set; } = ElementId.InvalidElementId;
     }
 
-    public class MechanicalSystemType : ElementType
+    public class MechanicalSystemType : MEPSystemType
     {
     }
 
@@ -387,7 +392,7 @@ namespace Autodesk.Revit.DB.Plumbing
         public ElementId HostElementId { get; set; } = ElementId.InvalidElementId;
     }
 
-    public class PipingSystemType : ElementType
+    public class PipingSystemType : MEPSystemType
     {
     }
 }

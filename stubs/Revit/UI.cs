@@ -54,8 +54,7 @@ namespace Autodesk.Revit.DB
 
     public enum FailureResolutionType
     {
-        Invalid = -1,
-        Default,
+        Invalid = 0,
         MoveElements,
         SetValue,
         FixElements,
