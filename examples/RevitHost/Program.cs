@@ -1,6 +1,8 @@
 // Plays Revit's part for the add-in, and no more: reads the .addin manifest, creates its
 // application class, starts it, opens a small model, raises the events Revit raises, runs the
-// queued external events and shuts the add-in down, printing what happens.
+// queued external events and shuts the add-in down, printing what happens. It also plays the CAD
+// program: each line of the file named as argument (else of standard input) is a request, the
+// command name and the request node's text, handed to the CAD connector as the CAD program does.
 using System.Reflection;
 using System.Xml.Linq;
 using Autodesk.Revit.DB;
@@ -36,5 +38,43 @@ controlledApplication.RaiseViewActivated(plan, view3D);
 controlledApplication.RaiseSelectionChanged(document, new List<ElementId> { level.Id });
 Console.WriteLine($"external events run: {ExternalEvent.RunPending(uiApplication)}");
 
+var requests = args.Length > 0 ? File.ReadLines(args[0]) : Console.IsInputRedirected ? ReadLines(Console.In) : Enumerable.Empty<string>();
+foreach (var line in requests.Where(l => l.Trim().Length > 0))
+{
+    var split = line.IndexOf(' ');
+    var command = split < 0 ? line : line[..split];
+    Console.WriteLine($"request: {line}");
+    Console.WriteLine($"answer: {Request(uiApplication, command, split < 0 ? string.Empty : line[(split + 1)..])}");
+    Console.WriteLine($"external events run: {ExternalEvent.RunPending(uiApplication)}");
+}
+
 controlledApplication.ControlledApplication.RaiseDocumentClosing(document);
 Console.WriteLine($"OnShutdown: {application.OnShutdown(controlledApplication)}");
+
+static IEnumerable<string> ReadLines(TextReader reader)
+{
+    for (var line = reader.ReadLine(); line != null; line = reader.ReadLine())
+        yield return line;
+}
+
+// The CAD program's side of a request buffer: the command as a length-prefixed UTF-16 string,
+// then the node text, zero-terminated; the answer is a status and the answer node's text.
+static unsafe string Request(UIApplication uiApplication, string command, string nodeText)
+{
+    const int size = 1 << 16;
+    var buffer = (byte*)System.Runtime.InteropServices.NativeMemory.AllocZeroed(size);
+    try
+    {
+        *(short*)buffer = (short)(2 + (command.Length + 1) * 2);
+        var text = (char*)(buffer + 2);
+        foreach (var c in command + "\0" + nodeText + "\0")
+            *text++ = c;
+
+        pelriVio.Revit.CadConnector.CmdHandler.ProcessRequest(uiApplication, buffer, size);
+        return *(uint*)buffer == 1 ? new string((char*)(buffer + 4)) : "(none)";
+    }
+    finally
+    {
+        System.Runtime.InteropServices.NativeMemory.Free(buffer);
+    }
+}

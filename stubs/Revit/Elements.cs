@@ -87,6 +87,21 @@ namespace Autodesk.Revit.DB
         public int RegenerationCount { get; private set; }
 
         internal IEnumerable<Element> Elements => elements_.Values;
+        internal Transaction OpenTransaction { get; set; }
+
+        internal Dictionary<ElementId, Element> Snapshot() => new(elements_);
+
+        internal void Restore(Dictionary<ElementId, Element> snapshot)
+        {
+            foreach (var element in elements_.Values.Where(e => !snapshot.ContainsKey(e.Id)))
+                element.IsValidObject = false;
+            elements_.Clear();
+            foreach (var (id, element) in snapshot)
+            {
+                element.IsValidObject = true;
+                elements_.Add(id, element);
+            }
+        }
 
         /// <summary>stand-in: adds a new element to the document, as Revit's creation methods do.</summary>
         public T AddElement<T>(T element) where T : Element
@@ -306,5 +321,107 @@ namespace Autodesk.Revit.DB
         public byte Red { get; }
         public byte Green { get; }
         public byte Blue { get; }
+    }
+}
+
+namespace Autodesk.Revit.DB
+{
+    public enum TransactionStatus
+    {
+        Uninitialized,
+        Started,
+        RolledBack,
+        Committed,
+    }
+
+    /// <summary>
+    /// A transaction; rolling it back restores the document's set of elements as it was at the start.
+    /// </summary>
+    public class Transaction : IDisposable
+    {
+        private readonly Document document_;
+        private Dictionary<ElementId, Element> snapshot_;
+
+        public Transaction(Document document, string name)
+        {
+            document_ = document;
+            Name = name;
+        }
+
+        public string Name { get; }
+        public TransactionStatus Status { get; private set; } = TransactionStatus.Uninitialized;
+
+        public TransactionStatus Start()
+        {
+            if (document_.OpenTransaction != null)
+                throw new InvalidOperationException("A transaction is already open in the document.");
+            document_.OpenTransaction = this;
+            snapshot_ = document_.Snapshot();
+            return Status = TransactionStatus.Started;
+        }
+
+        public TransactionStatus Commit() => End(TransactionStatus.Committed);
+
+        public TransactionStatus RollBack()
+        {
+            if (Status == TransactionStatus.Started)
+                document_.Restore(snapshot_);
+            return End(TransactionStatus.RolledBack);
+        }
+
+        public TransactionStatus GetStatus() => Status;
+
+        private TransactionStatus End(TransactionStatus status)
+        {
+            if (Status != TransactionStatus.Started)
+                throw new InvalidOperationException("The transaction is not started.");
+            document_.OpenTransaction = null;
+            return Status = status;
+        }
+
+        public void Dispose()
+        {
+            if (Status == TransactionStatus.Started)
+                RollBack();
+        }
+    }
+
+    /// <summary>
+    /// A group of transactions; rolling it back restores the document's set of elements as it was at the start.
+    /// </summary>
+    public class TransactionGroup : IDisposable
+    {
+        private readonly Document document_;
+        private Dictionary<ElementId, Element> snapshot_;
+
+        public TransactionGroup(Document document, string name)
+        {
+            document_ = document;
+            Name = name;
+        }
+
+        public string Name { get; }
+        public TransactionStatus Status { get; private set; } = TransactionStatus.Uninitialized;
+
+        public TransactionStatus Start()
+        {
+            snapshot_ = document_.Snapshot();
+            return Status = TransactionStatus.Started;
+        }
+
+        public TransactionStatus Assimilate() => Status = TransactionStatus.Committed;
+
+        public TransactionStatus RollBack()
+        {
+            if (Status == TransactionStatus.Started)
+                document_.Restore(snapshot_);
+            return Status = TransactionStatus.RolledBack;
+        }
+
+        public void Dispose()
+        {
+            if (Status == TransactionStatus.Started)
+                RollBack();
+        }
     }
 }

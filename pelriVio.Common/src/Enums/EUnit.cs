@@ -1,0 +1,9 @@
+namespace pelriVio.Common.Enums;
+
+/// <summary>
+/// The unit a value is written in.
+/// </summary>
+public enum EUnit
+{
+    eText,
+}
