@@ -127,10 +127,10 @@ internal partial class Module1
 	internal static double RoundToDecimals(ref double value, ref int decimals)
 		{
 		double factor = Math.Pow(10d, (double)decimals);
-		// Adds 0.5 then floors, so halves round upward; the result is divided back by the factor
-		// but the floor applies after that division, so with decimals 2 and value 3.456 this gives
-		// Floor(346.1 / 100) = 3, a whole number, not 3.46.
-		return Math.Floor((value * factor + 0.5) / factor);
+		// Adds 0.5 then floors, so halves round upward; the floor applies before the result is
+		// divided back by the factor, so with decimals 2 and value 3.456 this gives
+		// Floor(346.1) / 100 = 3.46.
+		return Math.Floor(value * factor + 0.5) / factor;
 		}
 
 	internal static unsafe void ShowNativeMessage(NativeRecord16D* record)

@@ -21,4 +21,14 @@ internal class TaskExecutionHandler : IExternalEventHandler
     public TaskExecutionHandler()
     {
     }
+
+    /// <summary>
+    /// Revit runs this on its API thread: keeps the application and runs the queued actions.
+    /// </summary>
+    public void Execute(UIApplication app)
+    {
+        uiApplication = app;
+        while (pendingActions.TryDequeue(out var action))
+            action(app);
+    }
 }

@@ -16,7 +16,8 @@ var className = manifest.Element("FullClassName").Value;
 Console.WriteLine($"manifest: {className} in {Path.GetFileName(assemblyPath)}");
 
 var application = (IExternalApplication)Assembly.LoadFrom(assemblyPath).CreateInstance(className);
-var controlledApplication = new UIControlledApplication();
+var uiApplication = new UIApplication();
+var controlledApplication = new UIControlledApplication(uiApplication);
 FrameworkController.DocumentSwitched += (_, e) => Console.WriteLine($"DocumentSwitched: '{e.PreviousDocument?.Title}' -> '{e.CurrentDocument?.Title}'");
 Console.WriteLine($"OnStartup: {application.OnStartup(controlledApplication)}");
 Console.WriteLine("modules: " + string.Join(", ", pelriVio.Core.DependencyInjection.Locator.Instance
@@ -28,7 +29,7 @@ var plan = document.AddElement(new View { Name = "Level 0 plan" });
 var view3D = document.AddElement(new View3D { Name = "{3D}" });
 document.AddElement(new Wall { Name = "Wall", Width = 0.8, Location = new LocationCurve(Line.CreateBound(XYZ.Zero, new XYZ(20, 0, 0))) });
 document.ActiveView = plan;
-var uiApplication = new UIApplication { ActiveUIDocument = new UIDocument(document) };
+uiApplication.ActiveUIDocument = new UIDocument(document);
 Console.WriteLine($"opened: {document.Title} with {new FilteredElementCollector(document).GetElementCount()} elements");
 
 controlledApplication.ControlledApplication.RaiseDocumentOpened(document);

@@ -52,6 +52,28 @@ namespace Autodesk.Revit.DB
         string GetUpdaterName();
     }
 
+    public static class UpdaterRegistry
+    {
+        private static readonly Dictionary<Guid, IUpdater> updaters_ = new();
+
+        public static void RegisterUpdater(IUpdater updater)
+        {
+            if (!updaters_.TryAdd(updater.GetUpdaterId().UpdaterGuid, updater))
+                throw new ArgumentException("The updater is already registered.", nameof(updater));
+        }
+
+        public static bool IsUpdaterRegistered(UpdaterId id) => updaters_.ContainsKey(id.UpdaterGuid);
+
+        public static void UnregisterUpdater(UpdaterId id) => updaters_.Remove(id.UpdaterGuid);
+
+        /// <summary>stand-in: Revit runs the registered updaters after elements of the document changed.</summary>
+        public static void ElementsModified(Document document, ICollection<ElementId> modifiedElementIds)
+        {
+            foreach (var updater in updaters_.Values.ToList())
+                updater.Execute(new UpdaterData(document, modifiedElementIds));
+        }
+    }
+
     public enum FailureResolutionType
     {
         Invalid = 0,
@@ -121,6 +143,12 @@ namespace Autodesk.Revit.UI
 
     public class UIControlledApplication
     {
+        private readonly Dictionary<string, AddInCommandBinding> bindings_ = new();
+
+        /// <summary>stand-in: the UI application Revit passes as the sender of its UI events.</summary>
+        public UIControlledApplication(UIApplication uiApplication = null) => UIApplication = uiApplication;
+
+        public UIApplication UIApplication { get; }
         public ControlledApplication ControlledApplication { get; } = new();
         public AddInId ActiveAddInId { get; set; } = new(Guid.NewGuid());
 
@@ -129,11 +157,18 @@ namespace Autodesk.Revit.UI
 
         /// <summary>stand-in: raised by the host when a view becomes active.</summary>
         public void RaiseViewActivated(View previousView, View currentView)
-            => ViewActivated?.Invoke(this, new ViewActivatedEventArgs(currentView.Document, previousView, currentView));
+            => ViewActivated?.Invoke(UIApplication, new ViewActivatedEventArgs(currentView.Document, previousView, currentView));
 
         /// <summary>stand-in: raised by the host when the user selects other elements.</summary>
         public void RaiseSelectionChanged(Document document, ICollection<ElementId> selectedElementIds)
-            => SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(document, selectedElementIds));
+            => SelectionChanged?.Invoke(UIApplication, new SelectionChangedEventArgs(document, selectedElementIds));
+
+        public AddInCommandBinding CreateAddInCommandBinding(RevitCommandId revitCommandId)
+        {
+            if (!bindings_.TryGetValue(revitCommandId.Name, out var binding))
+                bindings_[revitCommandId.Name] = binding = new AddInCommandBinding();
+            return binding;
+        }
     }
 
     public class UIApplication
@@ -215,6 +250,38 @@ namespace Autodesk.Revit.UI
                 next.handler_.Execute(application);
                 count++;
             }
+        }
+    }
+
+    public enum PostableCommand
+    {
+        ImportCAD,
+    }
+
+    public class RevitCommandId
+    {
+        private RevitCommandId(string name) => Name = name;
+
+        public string Name { get; }
+
+        public static RevitCommandId LookupPostableCommandId(PostableCommand postableCommand) => new("ID_" + postableCommand.ToString().ToUpperInvariant());
+    }
+
+    public enum TaskDialogResult
+    {
+        None = 0,
+        Close = 8,
+    }
+
+    public static class TaskDialog
+    {
+        /// <summary>stand-in: the dialogs shown, as title and text; no window opens.</summary>
+        public static List<(string Title, string Text)> Shown { get; } = new();
+
+        public static TaskDialogResult Show(string title, string mainInstruction)
+        {
+            Shown.Add((title, mainInstruction));
+            return TaskDialogResult.Close;
         }
     }
 
@@ -322,6 +389,10 @@ namespace Autodesk.Revit.UI.Selection
 
         public Reference PickObject(ObjectType objectType) => NextPick()[0];
         public Reference PickObject(ObjectType objectType, string statusPrompt) => NextPick()[0];
+
+        public Reference PickObject(ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt)
+            => PickObjects(objectType, selectionFilter, statusPrompt).FirstOrDefault()
+                ?? throw new Autodesk.Revit.Exceptions.OperationCanceledException("Nothing allowed was picked.");
 
         public IList<Reference> PickObjects(ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt)
             => NextPick().Where(r => document_.GetElement(r.ElementId) is { } element && selectionFilter.AllowElement(element)).ToList();

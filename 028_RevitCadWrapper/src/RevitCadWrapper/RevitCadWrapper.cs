@@ -15,6 +15,15 @@ namespace RevitCadWrapper
         public Wohnungsstation()
         {
         }
+
+        /// <summary>
+        /// The engine's dialog for apartment stations.
+        /// </summary>
+        public static void ShowDialog(UIApplication uiapp)
+        {
+            App.m_uiApp = uiapp;
+            Module1.ShowWohnungsstationDialog();
+        }
     }
     [Export(typeof(IBasicUIService))]
     [PartCreationPolicy(CreationPolicy.Shared)]

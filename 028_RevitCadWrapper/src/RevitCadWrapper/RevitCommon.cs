@@ -41,6 +41,62 @@ namespace RevitCadWrapper
         }
 
         /// <summary>
+        /// Subscribes the handlers OnShutdown removes, registers the label updater and starts the
+        /// native engine.
+        /// </summary>
+        public virtual Result OnStartup(UIControlledApplication application)
+        {
+            m_documentOpenedHandler = (sender, e) => Module1.OnDocumentOpened(e.Document);
+            m_documentClosingHandler = (sender, e) => Module1.OnDocumentClosing(e.Document);
+            m_ViewActivatedHandler = (sender, e) =>
+            {
+                m_uiApp = sender as UIApplication ?? m_uiApp;
+                Module1.OnViewActivated(e.Document);
+            };
+            m_pickFirstChangedHandler = PickFirstChangedHae;
+            m_importNetCommandHandler = application.CreateAddInCommandBinding(RevitCommandId.LookupPostableCommandId(PostableCommand.ImportCAD));
+            m_PreCommandHandler = (sender, e) => Module1.OnBeforeImport(e.ActiveDocument);
+
+            application.ControlledApplication.DocumentOpened += m_documentOpenedHandler;
+            application.ControlledApplication.DocumentClosing += m_documentClosingHandler;
+            application.ViewActivated += m_ViewActivatedHandler;
+            m_selection.SelectionChanged += m_pickFirstChangedHandler;
+            m_importNetCommandHandler.BeforeExecuted += m_PreCommandHandler;
+
+            var labelUpdater = new LabelUpdater(application.ActiveAddInId);
+            if (!UpdaterRegistry.IsUpdaterRegistered(labelUpdater.GetUpdaterId()))
+                UpdaterRegistry.RegisterUpdater(labelUpdater);
+
+            Module1.InitCad();
+
+            GC.KeepAlive(this);
+            return Result.Succeeded;
+        }
+
+        /// <summary>
+        /// Runs the engine command on Revit's thread, through the dispatcher.
+        /// </summary>
+        public static void StartNetCalcCommand(int moduleType, string command, string option)
+        {
+            m_dispatcher.AsyncInvoke(new DeferredCommand(moduleType, command, option).GetInvokeDelegate());
+        }
+
+        public static void ShowNotification(string message)
+        {
+            TaskDialog.Show("pelriVio", message);
+        }
+
+        /// <summary>
+        /// The graphic overrides that show elements in the given colour.
+        /// </summary>
+        public static void InitShowElementsGrOverride(Color color)
+        {
+            overrideGrSettings_ = new OverrideGraphicSettings()
+                .SetSurfaceForegroundPatternColor(color)
+                .SetProjectionLineColor(color);
+        }
+
+        /// <summary>
         /// Handlers are detached before the native engine shuts down, so no event reaches a
         /// terminated engine.
         /// </summary>

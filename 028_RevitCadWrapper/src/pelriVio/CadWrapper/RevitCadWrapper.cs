@@ -13,7 +13,6 @@ using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.Exceptions;
 using System.Waf.Applications;
 using pelriVio.Revit.Framework;
-using pelriVio.Revit.Common.Framework;
 using pelriVio.Revit.CadWrapper;
 using System.Windows;
 
@@ -237,6 +236,26 @@ namespace pelriVio.Core.Common
         private unsafe global::NativeRecord56C* m_list;
         private unsafe global::NativeListNode** m_node;
         private pelriVio.CadWrapper.TecInfo m_current;
+
+        public unsafe TecInfoEnumerator(global::NativeRecord56C* list)
+        {
+            m_list = list;
+            m_node = (global::NativeListNode**)global::Module1.GetHeadNode(list);
+        }
+
+        public unsafe bool MoveNext()
+        {
+            var record = global::Module1.GetNextRecord(m_list, m_node);
+            m_current = record == null ? null : new pelriVio.CadWrapper.TecInfo(record);
+            return record != null;
+        }
+
+        public unsafe void Reset()
+        {
+            FreeNode();
+            m_node = (global::NativeListNode**)global::Module1.GetHeadNode(m_list);
+            m_current = null;
+        }
 
         /// <summary>
         /// Frees the 8-byte native node cursor. Dispose must run exactly once per enumerator.
