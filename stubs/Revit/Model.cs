@@ -203,11 +203,14 @@ namespace Autodesk.Revit.DB
     }
 
     /// <summary>
-    /// Kinds of family part; the product tells fittings apart by their numbers.
+    /// Kinds of family part, numbered as the product tells fittings apart.
     /// </summary>
     public enum PartType
     {
         Undefined = 0,
+        Elbow = 5,
+        Tee = 6,
+        Cross = 8,
     }
 
     public class ConnectorManager

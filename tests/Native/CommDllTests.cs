@@ -12,8 +12,9 @@ public unsafe class CommDllTests
     [Fact]
     public void LoggerStartsWritesStopsAndPurgesOnlyOldFiles()
     {
-        _ = AddIn.AppData;
+        _ = AddIn.Locator;
         var logger = new Logger();
+        logger.Stop();
         Assert.False(logger.IsStarted());
         Logger.WriteGlobal("test", "before start");
 
@@ -40,6 +41,7 @@ public unsafe class CommDllTests
         Assert.False(File.Exists(old));
         Assert.True(File.Exists(log));
         Assert.True(File.Exists(other));
+        Assert.True(logger.Start());
     }
 
     /// <summary>
