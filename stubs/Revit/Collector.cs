@@ -29,16 +29,12 @@ namespace Autodesk.Revit.DB
 
         public FilteredElementCollector OfClass(Type type) => Narrow(type.IsInstanceOfType);
         public FilteredElementCollector OfCategory(BuiltInCategory category) => Narrow(e => e.Category?.BuiltInCategory == category);
-        public FilteredElementCollector OfCategoryId(ElementId categoryId) => Narrow(e => e.Category?.Id == categoryId);
         public FilteredElementCollector WhereElementIsNotElementType() => Narrow(e => e is not ElementType);
-        public FilteredElementCollector WhereElementIsElementType() => Narrow(e => e is ElementType);
         public FilteredElementCollector WherePasses(ElementFilter filter) => Narrow(filter.PassesFilter);
         public FilteredElementCollector Excluding(ICollection<ElementId> idsToExclude) => Narrow(e => !idsToExclude.Contains(e.Id));
 
         public ICollection<ElementId> ToElementIds() => elements_.Select(e => e.Id).ToList();
-        public IList<Element> ToElements() => elements_.ToList();
         public int GetElementCount() => elements_.Count();
-        public Element FirstElement() => elements_.FirstOrDefault();
 
         public IEnumerator<Element> GetEnumerator() => elements_.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

@@ -83,8 +83,6 @@ namespace Autodesk.Revit.DB
         public FamilyManager FamilyManager { get; } = new();
         /// <summary>stand-in: the design option that is active, or the invalid id for the main model.</summary>
         public ElementId ActiveDesignOptionId { get; set; } = ElementId.InvalidElementId;
-        /// <summary>stand-in: how often the document was regenerated.</summary>
-        public int RegenerationCount { get; private set; }
 
         internal IEnumerable<Element> Elements => elements_.Values;
         internal Transaction OpenTransaction { get; set; }
@@ -131,7 +129,12 @@ namespace Autodesk.Revit.DB
             return new List<ElementId> { elementId };
         }
 
-        public void Regenerate() => RegenerationCount++;
+        /// <summary>
+        /// The stand-in computes geometry when it is asked for, so there is nothing to bring up to date.
+        /// </summary>
+        public void Regenerate()
+        {
+        }
 
         /// <summary>stand-in: closes the document; it is no longer valid.</summary>
         public bool Close(bool saveModified = false)
@@ -156,7 +159,6 @@ namespace Autodesk.Revit.DB
         /// <summary>stand-in: a parameter holding the given value.</summary>
         public Parameter(object value) => value_ = value;
 
-        public bool HasValue => value_ != null;
         public double AsDouble() => Convert.ToDouble(value_ ?? 0.0);
         public int AsInteger() => Convert.ToInt32(value_ ?? 0);
         public ElementId AsElementId() => value_ as ElementId ?? ElementId.InvalidElementId;
@@ -249,15 +251,6 @@ namespace Autodesk.Revit.DB
     public static class GroupTypeId
     {
         public static ForgeTypeId General { get; } = new("autodesk.parameter.group:general");
-    }
-
-    public static class SpecTypeId
-    {
-        public static ForgeTypeId Length { get; } = new("autodesk.spec.aec:length");
-        public static class String
-        {
-            public static ForgeTypeId Text { get; } = new("autodesk.spec:spec.string");
-        }
     }
 
     /// <summary>

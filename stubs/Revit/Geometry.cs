@@ -145,7 +145,6 @@ namespace Autodesk.Revit.DB
     {
         public bool ComputeReferences { get; set; }
         public bool IncludeNonVisibleObjects { get; set; }
-        public ViewDetailLevel DetailLevel { get; set; }
     }
 
     public abstract class GeometryObject
@@ -175,8 +174,6 @@ namespace Autodesk.Revit.DB
         }
 
         public Transform Transform { get; }
-
-        public GeometryElement GetSymbolGeometry() => symbolGeometry_;
 
         public GeometryElement GetInstanceGeometry()
             => new(symbolGeometry_.Select(o => o is Solid solid ? SolidUtils.CreateTransformed(solid, Transform) : o));
@@ -238,7 +235,7 @@ namespace Autodesk.Revit.DB
             if (IsBound)
                 parameter = Math.Clamp(parameter, 0, LengthValue);
             var projected = Evaluate(parameter);
-            return new IntersectionResult(projected, null, parameter, projected.DistanceTo(point));
+            return new IntersectionResult(projected, null, parameter);
         }
 
         public override Curve CreateTransformed(Transform transform)
@@ -280,7 +277,7 @@ namespace Autodesk.Revit.DB
                 angle += 2 * Math.PI;
             angle = Math.Clamp(angle, StartAngle, EndAngle);
             var projected = At(angle);
-            return new IntersectionResult(projected, null, angle, projected.DistanceTo(point));
+            return new IntersectionResult(projected, null, angle);
         }
 
         public override Curve CreateTransformed(Transform transform)
@@ -290,7 +287,6 @@ namespace Autodesk.Revit.DB
     public class CurveArray : IEnumerable<Curve>
     {
         private readonly List<Curve> curves_ = new();
-        public int Size => curves_.Count;
         public void Append(Curve curve) => curves_.Add(curve);
         public IEnumerator<Curve> GetEnumerator() => curves_.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
@@ -299,7 +295,6 @@ namespace Autodesk.Revit.DB
     public class CurveArrArray : IEnumerable<CurveArray>
     {
         private readonly List<CurveArray> arrays_ = new();
-        public int Size => arrays_.Count;
         public void Append(CurveArray curveArray) => arrays_.Add(curveArray);
         public IEnumerator<CurveArray> GetEnumerator() => arrays_.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
@@ -323,25 +318,22 @@ namespace Autodesk.Revit.DB
 
     public class IntersectionResult
     {
-        internal IntersectionResult(XYZ point, UV uvPoint, double parameter, double distance)
+        internal IntersectionResult(XYZ point, UV uvPoint, double parameter)
         {
             XYZPoint = point;
             UVPoint = uvPoint;
             Parameter = parameter;
-            Distance = distance;
         }
 
         public XYZ XYZPoint { get; }
         public UV UVPoint { get; }
         public double Parameter { get; }
-        public double Distance { get; }
     }
 
     public class IntersectionResultArray : IEnumerable
     {
         private readonly List<IntersectionResult> results_;
         internal IntersectionResultArray(List<IntersectionResult> results) => results_ = results;
-        public int Size => results_.Count;
         public IntersectionResult this[int index] => results_[index];
         public IEnumerator GetEnumerator() => results_.GetEnumerator();
     }
@@ -354,16 +346,9 @@ namespace Autodesk.Revit.DB
 
     public class FaceSecondDerivatives
     {
-        internal FaceSecondDerivatives(XYZ uu, XYZ uv, XYZ vv)
-        {
-            UUDerivative = uu;
-            MixedDerivative = uv;
-            VVDerivative = vv;
-        }
+        internal FaceSecondDerivatives(XYZ uu) => UUDerivative = uu;
 
         public XYZ UUDerivative { get; }
-        public XYZ MixedDerivative { get; }
-        public XYZ VVDerivative { get; }
     }
 
     public abstract class Face : GeometryObject
@@ -398,8 +383,8 @@ namespace Autodesk.Revit.DB
         private double AreaValue { get; }
         public XYZ Origin { get; }
         public XYZ FaceNormal { get; }
-        public XYZ XVector { get; }
-        public XYZ YVector { get; }
+        private XYZ XVector { get; }
+        private XYZ YVector { get; }
         public override double Area => AreaValue;
 
         private UV ToUV(XYZ point) => new((point - Origin).DotProduct(XVector), (point - Origin).DotProduct(YVector));
@@ -423,7 +408,7 @@ namespace Autodesk.Revit.DB
         {
             var distance = (point - Origin).DotProduct(FaceNormal);
             var projected = point - FaceNormal * distance;
-            return Contains(projected) ? new IntersectionResult(projected, ToUV(projected), 0, Math.Abs(distance)) : null;
+            return Contains(projected) ? new IntersectionResult(projected, ToUV(projected), 0) : null;
         }
 
         public override SetComparisonResult Intersect(Curve curve, out IntersectionResultArray results)
@@ -438,7 +423,7 @@ namespace Autodesk.Revit.DB
                     var point = line.Evaluate(parameter);
                     var onLine = !line.IsBound || (parameter >= -1e-9 && parameter <= line.Length + 1e-9);
                     if (onLine && Contains(point))
-                        hits.Add(new IntersectionResult(point, ToUV(point), parameter, 0));
+                        hits.Add(new IntersectionResult(point, ToUV(point), parameter));
                 }
             }
 
@@ -448,7 +433,7 @@ namespace Autodesk.Revit.DB
 
         public override XYZ ComputeNormal(UV point) => FaceNormal;
 
-        public override FaceSecondDerivatives ComputeSecondDerivatives(UV point) => new(XYZ.Zero, XYZ.Zero, XYZ.Zero);
+        public override FaceSecondDerivatives ComputeSecondDerivatives(UV point) => new(XYZ.Zero);
 
         public override IList<CurveLoop> GetEdgesAsCurveLoops()
             => new List<CurveLoop> { CurveLoop.Create(Vertices.Select((v, i) => (Curve)Line.CreateBound(v, Vertices[(i + 1) % Vertices.Count])).ToList()) };
@@ -458,7 +443,6 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<Face> faces_;
         internal FaceArray(List<Face> faces) => faces_ = faces;
-        public int Size => faces_.Count;
         public IEnumerator GetEnumerator() => faces_.GetEnumerator();
     }
 
@@ -473,7 +457,6 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<Edge> edges_;
         internal EdgeArray(List<Edge> edges) => edges_ = edges;
-        public int Size => edges_.Count;
         public IEnumerator GetEnumerator() => edges_.GetEnumerator();
     }
 
@@ -509,8 +492,6 @@ namespace Autodesk.Revit.DB
                 return new EdgeArray(edges);
             }
         }
-
-        public double SurfaceArea => faces_.Sum(f => f.Area);
 
         /// <summary>
         /// The sum of the signed volumes of the tetrahedra from the origin to each face's fan triangles.
@@ -588,7 +569,6 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<Curve> segments_;
         internal SolidCurveIntersection(List<Curve> segments) => segments_ = segments;
-        public int SegmentCount => segments_.Count;
         public IEnumerator<Curve> GetEnumerator() => segments_.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }

@@ -37,7 +37,6 @@ namespace Autodesk.Revit.DB
     {
         public FamilySymbol Symbol { get; set; }
         public MEPModel MEPModel { get; set; }
-        public Element Host { get; set; }
     }
 
     public class FamilyParameter
@@ -173,7 +172,6 @@ namespace Autodesk.Revit.DB
     public class MEPCurve : Element
     {
         public ConnectorManager ConnectorManager { get; set; } = new();
-        public double Diameter { get; set; }
     }
 
     public class MEPSystem : Element
@@ -266,12 +264,6 @@ namespace Autodesk.Revit.DB
     public class DefinitionGroups : IEnumerable
     {
         private readonly List<DefinitionGroup> groups_ = new();
-        public DefinitionGroup Create(string name)
-        {
-            var group = new DefinitionGroup(name);
-            groups_.Add(group);
-            return group;
-        }
 
         public IEnumerator GetEnumerator() => groups_.GetEnumerator();
     }
@@ -286,26 +278,8 @@ namespace Autodesk.Revit.DB
     public class Definitions : IEnumerable
     {
         private readonly List<Definition> definitions_ = new();
-        public Definition Create(ExternalDefinitionCreationOptions options)
-        {
-            var definition = new ExternalDefinition(options.Name, options.Type);
-            definitions_.Add(definition);
-            return definition;
-        }
 
         public IEnumerator GetEnumerator() => definitions_.GetEnumerator();
-    }
-
-    public class ExternalDefinitionCreationOptions
-    {
-        public ExternalDefinitionCreationOptions(string name, ForgeTypeId type)
-        {
-            Name = name;
-            Type = type;
-        }
-
-        public string Name { get; }
-        public ForgeTypeId Type { get; }
     }
 
     public abstract class Definition
@@ -349,10 +323,6 @@ namespace Autodesk.Revit.DB
 namespace Autodesk.Revit.DB.Architecture
 {
     public class StairsLanding : Element
-    {
-    }
-
-    public class Room : SpatialElement
     {
     }
 }

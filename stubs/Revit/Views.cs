@@ -51,7 +51,6 @@ namespace Autodesk.Revit.DB
         public ElementId ViewTemplateId { get; set; } = ElementId.InvalidElementId;
         public XYZ ViewDirection { get; set; } = new XYZ(0, 0, -1);
         public ViewType ViewType { get; set; } = ViewType.FloorPlan;
-        public DisplayStyle DisplayStyle { get; set; } = DisplayStyle.HLR;
         public bool IsTemplate { get; set; }
 
         public bool CanCategoryBeHidden(ElementId categoryId) => categoryId != ElementId.InvalidElementId;
