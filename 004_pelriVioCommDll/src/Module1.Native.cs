@@ -97,7 +97,7 @@ internal static unsafe partial class Module1
 
     public LogFile(int index) => prefix_ = index == 0 ? "pelriVio_" : $"pelriVio{index}_";
 
-    public static string Folder => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "pelriVio", "Logs");
+    public static string Folder => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create), "pelriVio", "Logs");
 
     public bool IsStarted => writer_ != null;
 
@@ -140,16 +140,17 @@ internal static unsafe partial class Module1
     }
 
     /// <summary>
-    /// Deletes this logger's files last written more than nDays days ago.
+    /// Deletes this logger's files last written more than nDays days ago, but the one it has open.
     /// </summary>
     public void Purge(int nDays)
     {
       if (!Directory.Exists(Folder))
         return;
       var limit = DateTime.Now.AddDays(-nDays);
+      var open = (writer_?.BaseStream as FileStream)?.Name;
       foreach (var file in new DirectoryInfo(Folder).GetFiles(prefix_ + "*.log"))
       {
-        if (file.LastWriteTime < limit)
+        if (file.LastWriteTime < limit && file.FullName != open)
           file.Delete();
       }
     }

@@ -43,13 +43,15 @@ namespace pelriVio.Core.Localization
     public sealed partial class LocalizedFileService
     {
         /// <summary>
-        /// The first existing variant "name.REGION.ext", "name.LANGUAGE.ext" (display, then print
-        /// language) that the options ask for, else the path itself.
+        /// The first existing variant "name.VERSION.ext" (the forced version name), "name.REGION.ext",
+        /// "name.LANGUAGE.ext" (display, then print language) that the options ask for, else the path itself.
         /// </summary>
         public unsafe string GetLocalizedFilePath(string path, FileSearchOptions options)
         {
             var localizer = global::Module1.Target<Localizer>(global::Module1.h());
             var suffixes = new List<string>();
+            if (options.ForceVersionName && options.VersionName != null)
+                suffixes.Add(options.VersionName);
             if (options.UseActiveRegion)
                 suffixes.Add(localizer.Region.Value);
             if (options.UseActiveDisplayLanguage)

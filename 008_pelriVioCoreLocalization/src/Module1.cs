@@ -107,7 +107,7 @@ namespace pelriVio.Core.Localization
         /// The preferences file: one "name=value" line per preference, in the user's application data folder.
         /// </summary>
         private static string PreferencesPath => Path.Combine(
-            Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "pelriVio", "Localization.txt");
+            Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create), "pelriVio", "Localization.txt");
 
         private static Dictionary<string, string> ReadPreferences()
         {

@@ -93,8 +93,8 @@ namespace pelriVio.BCF
 							}
 							// cache copies the snapshot into a MemoryStream, so Length is readable
 							// below; a zip entry stream opened for reading cannot report its
-							// length.
-							using (var shotStream = archive.GetIssueStream(directoryId, viewPoint.Snapshot, cache: true))
+							// length. A viewpoint may list no snapshot, which BCF 2.1 allows.
+							using (var shotStream = viewPoint.Snapshot == null ? null : archive.GetIssueStream(directoryId, viewPoint.Snapshot, cache: true))
 							{
 								if (shotStream != null)
 								{

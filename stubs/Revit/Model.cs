@@ -159,7 +159,11 @@ namespace Autodesk.Revit.DB
     public class FreeFormElement : Element
     {
         public static FreeFormElement Create(Document document, Solid geometry)
-            => document.AddElement(new FreeFormElement { Geometry = new GeometryElement(new[] { geometry }) });
+        {
+            if (!document.IsFamilyDocument)
+                throw new ArgumentException("The document is not a family document.", nameof(document));
+            return document.AddElement(new FreeFormElement { Geometry = new GeometryElement(new[] { geometry }) });
+        }
     }
 
     public class SketchPlane : Element

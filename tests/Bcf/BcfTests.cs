@@ -65,7 +65,7 @@ public class BcfTests
         ($"{TopicA}/markup.bcf", MarkupXml(TopicA, "Clash A", 4)),
         ($"{TopicA}/viewpoint.bcfv", VisInfo),
         ($"{TopicA}/snapshot.png", "PNGDATA"),
-        ($"{TopicB}/markup.bcf", MarkupXml(TopicB, "Clash B", 9)),
+        ($"{TopicB}/markup.bcf", MarkupXml(TopicB, "Clash B", 9).Replace("<Snapshot>snapshot.png</Snapshot>", "")),
         ("notes/readme.txt", "not an issue"));
 
     [Fact]

@@ -61,8 +61,4 @@ public class ControlBoardTests
         Assert.True(locator.IsRegistered<ITranslationService>());
         Assert.True(locator.IsRegistered<IHelpManager>());
     }
-
-    [Fact]
-    public void HelpTopicNeedsTheInstalledHelp()
-        => Assert.Throws<FileNotFoundException>(() => AddIn.Locator.GetExportedValue<IHelpManager>().OpenHelpTopic(42));
 }

@@ -90,11 +90,12 @@ public class ConfigurationTests
         var key = "saved" + Guid.NewGuid();
         var manager = NewConfigManager();
         manager.SetValue(key, "line one\nwith\ttab\\");
-        manager.SetValue("unsaved" + key, 1);
+        manager.SetValue("", key);
         Assert.True(manager.SaveConfigFile());
 
         var reread = NewConfigManager();
         Assert.Equal("line one\nwith\ttab\\", reread.GetValueOrDefault(key, ""));
+        Assert.Equal(key, reread.GetValueOrDefault("", ""));
 
         var memory = NewManager<IInMemoryVariableManager>(typeof(InMemoryVariableManager));
         memory.SetValue("memory" + key, 1);

@@ -150,6 +150,11 @@ public class LocalizationTests
         Assert.Equal(path, files.GetLocalizedFilePath(path, new FileSearchOptions { UseActiveRegion = true }));
         Assert.Equal(Path.Combine(folder, "help.DE.pdf"),
             files.GetLocalizedFilePath(path, new FileSearchOptions { UseActiveRegion = true, UseActiveDisplayLanguage = true }));
+
+        File.WriteAllText(Path.Combine(folder, "help.Pro.pdf"), "");
+        Assert.Equal(path, files.GetLocalizedFilePath(path, new FileSearchOptions { VersionName = "Pro" }));
+        Assert.Equal(Path.Combine(folder, "help.Pro.pdf"), files.GetLocalizedFilePath(path,
+            new FileSearchOptions { ForceVersionName = true, VersionName = "Pro", UseActiveDisplayLanguage = true }));
     }
 
     [Theory]

@@ -41,7 +41,11 @@ public unsafe class CommDllTests
         Assert.False(File.Exists(old));
         Assert.True(File.Exists(log));
         Assert.True(File.Exists(other));
+
         Assert.True(logger.Start());
+        logger.PurgeLogFiles(0);
+        Logger.WriteGlobal("test", "after purge");
+        Assert.Contains("after purge", File.ReadAllText(log));
     }
 
     /// <summary>

@@ -81,9 +81,9 @@ public class FamiliesTests
     }
 
     [Fact]
-    public void ExplodeMakesOneFreeFormElementPerSolid()
+    public void ExplodeMakesOneFreeFormElementPerSolidInFamilyDocumentsOnly()
     {
-        var document = new Document();
+        var document = new Document(isFamilyDocument: true);
         var first = Model.Box(XYZ.Zero, new XYZ(1, 1, 1));
         var second = Model.Box(XYZ.Zero, new XYZ(2, 1, 1));
         var import = document.AddElement(new ImportInstance
@@ -96,5 +96,7 @@ public class FamiliesTests
         Assert.Equal(new[] { 1.0, 2.0 }, exploded.Select(e => Math.Round(e.Geometry.OfType<Solid>().Single().Volume, 9)));
         Assert.Equal(5, exploded[1].Geometry.OfType<Solid>().Single().ComputeCentroid().X - 1, 9);
         Assert.All(exploded, e => Assert.Same(document, e.Document));
+        import = new Document().AddElement(new ImportInstance { Geometry = Model.Geometry(first) });
+        Assert.Throws<ArgumentException>(() => ImportInstanceHelpers.Explode(import).ToList());
     }
 }

@@ -19,7 +19,7 @@ namespace pelriVio.Core.Configuration
         /// The configuration file: one "key TAB value" line per variable, in the user's application data folder.
         /// </summary>
         protected static String ConfigFilePath => Path.Combine(
-            Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "pelriVio", "pelriVio.cfg");
+            Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create), "pelriVio", "pelriVio.cfg");
 
         private Dictionary<String, String> Values
         {
@@ -111,7 +111,7 @@ namespace pelriVio.Core.Configuration
             foreach (var line in File.ReadAllLines(ConfigFilePath, Encoding.UTF8))
             {
                 var tab = line.IndexOf('\t');
-                if (tab > 0)
+                if (tab >= 0)
                     values[Unescape(line.Substring(0, tab))] = Unescape(line.Substring(tab + 1));
             }
 
