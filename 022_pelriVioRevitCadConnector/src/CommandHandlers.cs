@@ -22,9 +22,18 @@ namespace pelriVio.Revit.CadConnector
     internal class CommandHandlers
     {
         /// <summary>
+        /// The message boxes of the commands that change the model, apart from them, so that WPF is
+        /// loaded only when a message is shown.
+        /// </summary>
+        private static void ShowWarning(string text)
+            => System.Windows.MessageBox.Show(text, "pelriVio.Revit.CadConnector", MessageBoxButton.OK, MessageBoxImage.Warning);
+
+        private static void ShowMessage(string text) => System.Windows.MessageBox.Show(text);
+
+        /// <summary>
         /// Expects an "id" attribute whose first sub-string is an id or handle; linked documents
-        /// are searched as well. Always returns an empty node, and failures are shown only in a
-        /// message box.
+        /// are searched as well, but only an element of the active document is deleted. Always
+        /// returns an empty node, and failures are shown only in a message box.
         /// </summary>
         internal static ProNode DeleteInstance(UIApplication uiApp, ProNode request)
         {
@@ -35,7 +44,7 @@ namespace pelriVio.Revit.CadConnector
             attr.getSubString(ref strGuid);
 
             var elem = uiApp.ActiveUIDocument.Document.GetElementWithAnyIdOrHandleAlsoFromLinkedDocs(strGuid);
-            ElementId id = elem?.Id;
+            ElementId id = elem != null && elem.Document.Equals(uiApp.ActiveUIDocument.Document) ? elem.Id : null;
 
             if (id != null)
             {
@@ -46,8 +55,7 @@ namespace pelriVio.Revit.CadConnector
                         var ids = uiApp.ActiveUIDocument.Document.Delete(id);
                         if (ids.Count == 0)
                         {
-                            System.Windows.MessageBox.Show($"Löschen von Instanz {strGuid} fehlgeschlagen",
-                                "pelriVio.Revit.CadConnector", MessageBoxButton.OK, MessageBoxImage.Warning);
+                            ShowWarning($"Löschen von Instanz {strGuid} fehlgeschlagen");
                             t.RollBack();
                         }
 
@@ -57,14 +65,12 @@ namespace pelriVio.Revit.CadConnector
                 catch (Exception ex)
                 {
                     var m = ex.Message;
-                    System.Windows.MessageBox.Show($"Löschen von Instanz {strGuid} fehlgeschlagen - Ausnahme: {m}",
-                        "pelriVio.Revit.CadConnector", MessageBoxButton.OK, MessageBoxImage.Warning);
+                    ShowWarning($"Löschen von Instanz {strGuid} fehlgeschlagen - Ausnahme: {m}");
                 }
             }
             else
             {
-                System.Windows.MessageBox.Show($"Löschen von Instanz {strGuid} fehlgeschlagen - Element nicht gefunden",
-                    "pelriVio.Revit.CadConnector", MessageBoxButton.OK, MessageBoxImage.Warning);
+                ShowWarning($"Löschen von Instanz {strGuid} fehlgeschlagen - Element nicht gefunden");
             }
 
             return new ProNode("");
@@ -691,7 +697,7 @@ namespace pelriVio.Revit.CadConnector
                     }
                     catch (Exception ex)
                     {
-                        System.Windows.MessageBox.Show("Schreiben der EED fehlgeschlagen: " + ex.Message);
+                        ShowMessage("Schreiben der EED fehlgeschlagen: " + ex.Message);
                         return new ProNode("Failure");
                     }
                 }

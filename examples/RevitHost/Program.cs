@@ -2,7 +2,8 @@
 // application class, starts it, opens a small model, raises the events Revit raises, runs the
 // queued external events and shuts the add-in down, printing what happens. It also plays the CAD
 // program: each line of the file named as argument (else of standard input) is a request, the
-// command name and the request node's text, handed to the CAD connector as the CAD program does.
+// command name and the request node's text, handed to the CAD connector as the CAD program does,
+// or the user's next pick: "pick" and the element ids or x,y,z points picked, a bare "pick" cancelling.
 using System.Reflection;
 using System.Xml.Linq;
 using Autodesk.Revit.DB;
@@ -44,6 +45,15 @@ foreach (var line in requests.Where(l => l.Trim().Length > 0))
 {
     var split = line.IndexOf(' ');
     var command = split < 0 ? line : line[..split];
+    if (command == "pick")
+    {
+        // The user's next pick: element ids or x,y,z points; a bare pick line cancels it.
+        var picked = line[4..].Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(Pick).ToList();
+        uiApplication.ActiveUIDocument.Selection.Picks.Enqueue(picked.Count > 0 ? picked : null);
+        Console.WriteLine($"pick: {(picked.Count > 0 ? line[5..] : "(cancelled)")}");
+        continue;
+    }
+
     Console.WriteLine($"request: {line}");
     Console.WriteLine($"answer: {Request(uiApplication, command, split < 0 ? string.Empty : line[(split + 1)..])}");
     Console.WriteLine($"external events run: {ExternalEvent.RunPending(uiApplication)}");
@@ -51,6 +61,12 @@ foreach (var line in requests.Where(l => l.Trim().Length > 0))
 
 controlledApplication.ControlledApplication.RaiseDocumentClosing(document);
 Console.WriteLine($"OnShutdown: {application.OnShutdown(controlledApplication)}");
+
+static Reference Pick(string text)
+{
+    var point = text.Split(',').Select(n => double.Parse(n, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+    return point.Length == 3 ? new Reference(ElementId.InvalidElementId, new XYZ(point[0], point[1], point[2])) : new Reference(new ElementId(long.Parse(text)));
+}
 
 static IEnumerable<string> ReadLines(TextReader reader)
 {

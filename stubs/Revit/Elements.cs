@@ -47,7 +47,12 @@ namespace Autodesk.Revit.DB
 
         public ElementId GetTypeId() => TypeId;
         public Parameter get_Parameter(BuiltInParameter parameterId) => Parameters.TryGetValue(parameterId, out var parameter) ? parameter : null;
-        public Parameter LookupParameter(string name) => NamedParameters.TryGetValue(name, out var parameter) ? parameter : null;
+        public Parameter LookupParameter(string name)
+        {
+            if (!NamedParameters.TryGetValue(name, out var parameter) && Category != null && Document?.ParameterBindings.IsBound(name, Category) == true)
+                NamedParameters[name] = parameter = new Parameter(null);
+            return parameter;
+        }
         public GeometryElement get_Geometry(Options options) => Geometry;
         public bool IsHidden(View view) => view.HiddenElementIds.Contains(Id);
         public void Dispose()
@@ -61,6 +66,7 @@ namespace Autodesk.Revit.DB
 
     public class Document : IDisposable
     {
+        private static readonly ApplicationServices.Application application_ = new();
         private readonly Dictionary<ElementId, Element> elements_ = new();
         private readonly Dictionary<BuiltInCategory, Category> categories_ = new();
         private long nextId_ = 1;
@@ -69,9 +75,15 @@ namespace Autodesk.Revit.DB
         public Document(bool isFamilyDocument = false)
         {
             IsFamilyDocument = isFamilyDocument;
-            ProjectInformation = AddElement(new ProjectInfo());
+            ProjectInformation = AddElement(new ProjectInfo { Category = GetCategory(BuiltInCategory.OST_ProjectInformation) });
             FamilyCreate = new Creation.FamilyItemFactory(this);
+            ParameterBindings = new BindingMap(this);
         }
+
+        /// <summary>Revit's one application, which every document shares.</summary>
+        public ApplicationServices.Application Application => application_;
+        public BindingMap ParameterBindings { get; }
+        public bool IsModifiable => OpenTransaction != null;
 
         public string Title { get; set; } = string.Empty;
         public string PathName { get; set; } = string.Empty;
@@ -215,6 +227,7 @@ namespace Autodesk.Revit.DB
         OST_PlaceHolderPipes = -2008162,
         OST_Walls = -2000011,
         OST_Floors = -2000032,
+        OST_ProjectInformation = -2003101,
     }
 
     public enum BuiltInParameter
@@ -246,6 +259,14 @@ namespace Autodesk.Revit.DB
         public static ForgeTypeId Meters { get; } = new("autodesk.unit.unit:meters");
         public static ForgeTypeId Millimeters { get; } = new("autodesk.unit.unit:millimeters");
         public static ForgeTypeId Feet { get; } = new("autodesk.unit.unit:feet");
+    }
+
+    public static class SpecTypeId
+    {
+        public static class String
+        {
+            public static ForgeTypeId Text { get; } = new("autodesk.spec:spec.string-2.0.0");
+        }
     }
 
     public static class GroupTypeId
@@ -380,6 +401,51 @@ namespace Autodesk.Revit.DB
     }
 
     /// <summary>
+    /// A part of the open transaction; rolling it back restores the document's set of elements as it
+    /// was at its start, committing it leaves its changes to the open transaction.
+    /// </summary>
+    public class SubTransaction : IDisposable
+    {
+        private readonly Document document_;
+        private Dictionary<ElementId, Element> snapshot_;
+        private TransactionStatus status_ = TransactionStatus.Uninitialized;
+
+        public SubTransaction(Document document) => document_ = document;
+
+        public TransactionStatus Start()
+        {
+            if (document_.OpenTransaction == null)
+                throw new InvalidOperationException("A sub-transaction needs an open transaction.");
+            snapshot_ = document_.Snapshot();
+            return status_ = TransactionStatus.Started;
+        }
+
+        public TransactionStatus Commit() => End(TransactionStatus.Committed);
+
+        public TransactionStatus RollBack()
+        {
+            if (status_ == TransactionStatus.Started)
+                document_.Restore(snapshot_);
+            return End(TransactionStatus.RolledBack);
+        }
+
+        public TransactionStatus GetStatus() => status_;
+
+        private TransactionStatus End(TransactionStatus status)
+        {
+            if (status_ != TransactionStatus.Started)
+                throw new InvalidOperationException("The sub-transaction is not started.");
+            return status_ = status;
+        }
+
+        public void Dispose()
+        {
+            if (status_ == TransactionStatus.Started)
+                RollBack();
+        }
+    }
+
+    /// <summary>
     /// A group of transactions; rolling it back restores the document's set of elements as it was at the start.
     /// </summary>
     public class TransactionGroup : IDisposable
@@ -398,6 +464,8 @@ namespace Autodesk.Revit.DB
 
         public TransactionStatus Start()
         {
+            if (document_.OpenTransaction != null)
+                throw new InvalidOperationException("A transaction group cannot be started during an open transaction.");
             snapshot_ = document_.Snapshot();
             return Status = TransactionStatus.Started;
         }

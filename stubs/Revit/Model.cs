@@ -259,31 +259,175 @@ namespace Autodesk.Revit.DB
         public Element Owner { get; set; }
     }
 
+    /// <summary>
+    /// A shared parameter file: its groups and definitions, read from the file and written back to it
+    /// as they are created, as tab-separated "GROUP name" and "PARAM group name data type" lines.
+    /// </summary>
     public class DefinitionFile
     {
-        public string Filename { get; set; }
-        public DefinitionGroups Groups { get; } = new();
+        internal DefinitionFile(string filename)
+        {
+            Filename = filename;
+            Groups = new DefinitionGroups(this);
+            foreach (var fields in File.ReadLines(filename).Select(line => line.Split('\t')))
+            {
+                if (fields[0] == "GROUP")
+                    Groups.Add(fields[1]);
+                else if (fields[0] == "PARAM")
+                    Groups.get_Item(fields[1]).Definitions.Add(new ExternalDefinition(fields[2], new ForgeTypeId(fields[3])));
+            }
+        }
+
+        public string Filename { get; }
+        public DefinitionGroups Groups { get; }
+
+        internal void Save() => File.WriteAllLines(Filename, Groups.Cast<DefinitionGroup>().SelectMany(group => group.Definitions.Cast<Definition>()
+            .Select(definition => $"PARAM\t{group.Name}\t{definition.Name}\t{definition.GetDataType().TypeId}").Prepend($"GROUP\t{group.Name}")));
     }
 
     public class DefinitionGroups : IEnumerable
     {
+        private readonly DefinitionFile file_;
         private readonly List<DefinitionGroup> groups_ = new();
+
+        internal DefinitionGroups(DefinitionFile file) => file_ = file;
+
+        public DefinitionGroup get_Item(string name) => groups_.FirstOrDefault(group => group.Name == name);
+
+        public DefinitionGroup Create(string name)
+        {
+            var group = Add(name);
+            file_.Save();
+            return group;
+        }
+
+        internal DefinitionGroup Add(string name)
+        {
+            var group = new DefinitionGroup(name, file_);
+            groups_.Add(group);
+            return group;
+        }
 
         public IEnumerator GetEnumerator() => groups_.GetEnumerator();
     }
 
     public class DefinitionGroup
     {
-        internal DefinitionGroup(string name) => Name = name;
+        internal DefinitionGroup(string name, DefinitionFile file)
+        {
+            Name = name;
+            Definitions = new Definitions(file);
+        }
+
         public string Name { get; }
-        public Definitions Definitions { get; } = new();
+        public Definitions Definitions { get; }
     }
 
     public class Definitions : IEnumerable
     {
+        private readonly DefinitionFile file_;
         private readonly List<Definition> definitions_ = new();
 
+        internal Definitions(DefinitionFile file) => file_ = file;
+
+        public Definition get_Item(string name) => definitions_.FirstOrDefault(definition => definition.Name == name);
+
+        public Definition Create(ExternalDefinitionCreationOptions option)
+        {
+            var definition = new ExternalDefinition(option.Name, option.Type);
+            Add(definition);
+            file_.Save();
+            return definition;
+        }
+
+        internal void Add(Definition definition) => definitions_.Add(definition);
+
         public IEnumerator GetEnumerator() => definitions_.GetEnumerator();
+    }
+
+    public class ExternalDefinitionCreationOptions
+    {
+        public ExternalDefinitionCreationOptions(string name, ForgeTypeId dataType)
+        {
+            Name = name;
+            Type = dataType;
+        }
+
+        public string Name { get; }
+        public ForgeTypeId Type { get; }
+    }
+
+    public class CategorySet : IEnumerable
+    {
+        private readonly List<Category> categories_ = new();
+
+        public bool Insert(Category item)
+        {
+            ArgumentNullException.ThrowIfNull(item);
+            if (Contains(item))
+                return false;
+            categories_.Add(item);
+            return true;
+        }
+
+        public bool Contains(Category item) => categories_.Any(category => category.Id == item.Id);
+
+        public IEnumerator GetEnumerator() => categories_.GetEnumerator();
+    }
+
+    public abstract class Binding
+    {
+    }
+
+    public abstract class ElementBinding : Binding
+    {
+        protected ElementBinding(CategorySet categorySet) => Categories = categorySet;
+        public CategorySet Categories { get; set; }
+    }
+
+    public class InstanceBinding : ElementBinding
+    {
+        public InstanceBinding(CategorySet categorySet) : base(categorySet)
+        {
+        }
+    }
+
+    /// <summary>
+    /// The parameters bound to categories of a document, by definition name; an element of a bound
+    /// category has the parameter. Binding changes the document, so it needs an open transaction.
+    /// </summary>
+    public class BindingMap
+    {
+        private readonly Document document_;
+        private readonly Dictionary<string, Binding> bindings_ = new();
+
+        internal BindingMap(Document document) => document_ = document;
+
+        public Binding get_Item(Definition key) => bindings_.TryGetValue(key.Name, out var binding) ? binding : null;
+
+        public bool Insert(Definition key, Binding item, ForgeTypeId groupTypeId)
+        {
+            RequireTransaction();
+            return bindings_.TryAdd(key.Name, item);
+        }
+
+        public bool ReInsert(Definition key, Binding item, ForgeTypeId groupTypeId)
+        {
+            RequireTransaction();
+            if (!bindings_.ContainsKey(key.Name))
+                return false;
+            bindings_[key.Name] = item;
+            return true;
+        }
+
+        internal bool IsBound(string name, Category category)
+            => bindings_.TryGetValue(name, out var binding) && binding is InstanceBinding instanceBinding && instanceBinding.Categories.Contains(category);
+
+        private void RequireTransaction()
+        {
+            if (!document_.IsModifiable)
+                throw new InvalidOperationException("The document has no open transaction.");
+        }
     }
 
     public abstract class Definition

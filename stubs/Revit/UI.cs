@@ -110,6 +110,16 @@ namespace Autodesk.Revit.ApplicationServices
     using Autodesk.Revit.DB;
     using Autodesk.Revit.DB.Events;
 
+    public class Application
+    {
+        public string SharedParametersFilename { get; set; } = string.Empty;
+
+        /// <summary>
+        /// The shared parameter file the setting names; null when it does not exist.
+        /// </summary>
+        public DefinitionFile OpenSharedParameterFile() => File.Exists(SharedParametersFilename) ? new DefinitionFile(SharedParametersFilename) : null;
+    }
+
     public class ControlledApplication
     {
         public event EventHandler<DocumentOpenedEventArgs> DocumentOpened;

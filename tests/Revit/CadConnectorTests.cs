@@ -3,6 +3,7 @@ using Autodesk.Revit.UI;
 using pelriVio.Core.Common.Serialization;
 using pelriVio.Core.Common.Serialization.TreeItems;
 using pelriVio.Revit.CadConnector;
+using pelriVio.Revit.Common.DataStorage;
 using Xunit;
 
 namespace pelriVio.Tests.Revit;
@@ -176,27 +177,84 @@ public class CadConnectorTests
         Assert.Null(Call(uiApp, "GTechSelectElement", "[\"\"]"));
     }
 
-    [Fact]
-    public unsafe void RequestsThroughTheBufferReachTheirCommand()
+    /// <summary>
+    /// A request as the CAD program hands it over: the command and the node in the buffer; the answer's text, or null.
+    /// </summary>
+    private static unsafe string Request(UIApplication uiApp, string command, string node, int size = 4096)
     {
         _ = AddIn.Locator;
-        var buffer = new byte[4096];
-        string Request(string command, string node, int size)
+        var buffer = new byte[size];
+        fixed (byte* start = buffer)
         {
-            fixed (byte* start = buffer)
-            {
-                *(short*)start = (short)(2 + (command.Length + 1) * 2);
-                var text = (char*)(start + 2);
-                foreach (var c in command + "\0" + node + "\0")
-                    *text++ = c;
-                var answered = CmdHandler.ProcessRequest(Application(new Document()), start, size);
-                Assert.Equal(answered ? 1u : 0u, *(uint*)start);
-                return new string((char*)(start + 4));
-            }
+            *(short*)start = (short)(2 + (command.Length + 1) * 2);
+            var text = (char*)(start + 2);
+            foreach (var c in command + "\0" + node + "\0")
+                *text++ = c;
+            var answered = CmdHandler.ProcessRequest(uiApp, start, size);
+            Assert.Equal(answered ? 1u : 0u, *(uint*)start);
+            return answered ? new string((char*)(start + 4)) : null;
         }
+    }
 
-        Assert.Equal("[\"\" \"RetCode\"=\"eOk\"]", Request("GTechGetEprops", "[\"\"]", buffer.Length));
-        Assert.Equal("", Request("NoSuchCommand", "[\"\"]", buffer.Length));
-        Assert.Throws<ArgumentException>(() => Request("GetDesktopSettings", "[\"\"]", 40));
+    [Fact]
+    public void RequestsThroughTheBufferReachTheirCommand()
+    {
+        var uiApp = Application(new Document());
+        Assert.Equal("[\"\" \"RetCode\"=\"eOk\"]", Request(uiApp, "GTechGetEprops", "[\"\"]"));
+        Assert.Null(Request(uiApp, "NoSuchCommand", "[\"\"]"));
+        Assert.Throws<ArgumentException>(() => Request(uiApp, "GetDesktopSettings", "[\"\"]", 40));
+    }
+
+    [Fact]
+    public void BatchOfModelChangesLandsEveryChangeAndBindsMissingParameters()
+    {
+        var document = new Document();
+        var walls = Category.GetCategory(document, BuiltInCategory.OST_Walls);
+        var wall = document.AddElement(new Wall { Category = walls });
+        var otherWall = document.AddElement(new Wall { Category = walls });
+        var unwrittenWall = document.AddElement(new Wall { Category = walls });
+        var pipe = document.AddElement(new Autodesk.Revit.DB.Plumbing.Pipe { Category = Category.GetCategory(document, BuiltInCategory.OST_PipeCurves) });
+        var level = document.AddElement(new Level());
+        var userFile = Path.Combine(AddIn.AppData, "user shared parameters.txt");
+        document.Application.SharedParametersFilename = userFile;
+
+        var answer = Request(Application(document), "ProcessCommandBatch", $$"""
+            ["Batch" ["WriteMetaDataToElem" ["" "elementId"="{{wall.Id}}" ["Attributes" "Note"="first"] ["EED" "Layer"="A"]]
+                                            ["" "elementId"="{{otherWall.UniqueId}}" ["Attributes" "Note"="second"]]]
+                     ["InitPelrivioProjectId" [""]] ["DeleteInstance" ["" "id"="{{level.UniqueId}}"]]]
+            """);
+
+        Assert.Equal("""["Success" ["Success"] ["Success"] [""] [""]]""", answer);
+        Assert.Equal(("first", "second"), (wall.LookupParameter("Note").AsString(), otherWall.LookupParameter("Note").AsString()));
+        Assert.Contains("Layer", wall.LookupParameter(EedManager.ParameterName).AsString());
+        Assert.True(Guid.TryParse(document.ProjectInformation.LookupParameter("LIN_PROJECT_ID").AsString(), out _));
+        Assert.Null(document.GetElement(level.Id));
+        Assert.NotNull(unwrittenWall.LookupParameter("Note"));
+        Assert.Null(pipe.LookupParameter("Note"));
+        Assert.Equal(userFile, document.Application.SharedParametersFilename);
+    }
+
+    [Fact]
+    public void BatchWithACancelledPickAnswersTheOtherCommands()
+    {
+        var answer = Request(Application(new Document()), "ProcessCommandBatch", """["Batch" ["GTechSelectElement" [""]] ["GetDesktopSettings" [""]]]""");
+        Assert.Equal("""["Success" ["" "MASSSTAB"="0" "ZEICHNUNGSEINHEIT"="1"]]""", answer);
+    }
+
+    [Fact]
+    public void LinkedElementsHandleDeletesNothingInTheActiveModel()
+    {
+        var document = new Document();
+        var linked = new Document();
+        var level = document.AddElement(new Level());
+        var linkedWall = linked.AddElement(new Wall());
+        document.AddElement(new RevitLinkInstance { LinkDocument = linked });
+        Assert.Equal(level.Id, linkedWall.Id);
+
+        // Where no WPF is loaded, the failure message throws and the batch answers Failure.
+        Request(Application(document), "ProcessCommandBatch", $$"""["Batch" ["DeleteInstance" ["" "id"="{{linkedWall.UniqueId}}"]]]""");
+
+        Assert.Same(level, document.GetElement(level.Id));
+        Assert.Same(linkedWall, linked.GetElement(linkedWall.Id));
     }
 }

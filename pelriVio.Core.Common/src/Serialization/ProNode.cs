@@ -21,7 +21,14 @@ namespace pelriVio.Core.Common.Serialization
         public List<ProNodeAttr> m_attrs { get; } = new();
 
         public void addAttr(ProNodeAttr attr) => m_attrs.Add(attr);
-        public void addChild(ProNode child) => m_children.Add(child);
+        /// <summary>
+        /// Adds the child; a missing one (a command that answered nothing) adds nothing.
+        /// </summary>
+        public void addChild(ProNode child)
+        {
+            if (child != null)
+                m_children.Add(child);
+        }
         public ProNodeAttr findAttr(string name) => m_attrs.FirstOrDefault(a => a.m_strName == name);
         public ProNode findChild(string name) => m_children.FirstOrDefault(c => c.m_strName == name);
 

@@ -6,8 +6,10 @@ namespace pelriVio.Revit.Common.DataStorage.SharedParameters
 {
     /// <summary>
     /// Parameter values to write to elements of a document: gathered, then written by Submit in the
-    /// transaction that is open. A parameter the element lacks is added to it. While a global
-    /// writing transaction is in use, every writer of the document is the same one.
+    /// transaction that is open. A parameter the element lacks is added to it: a text definition of
+    /// the add-in's own shared parameter file, bound as an instance parameter to the element's
+    /// category. While a global writing transaction is in use, every writer of the document is the
+    /// same one.
     /// </summary>
     public class WritingTransactionToElement
     {
@@ -17,6 +19,12 @@ namespace pelriVio.Revit.Common.DataStorage.SharedParameters
         private readonly List<(ElementId ElementId, string Name, string Value)> values_ = new();
 
         private WritingTransactionToElement(Document document) => document_ = document;
+
+        /// <summary>
+        /// The add-in's shared parameter file, beside the configuration file in the user's application data folder.
+        /// </summary>
+        private static string SharedParameterFilePath => Path.Combine(
+            Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create), "pelriVio", "SharedParameters.txt");
 
         internal static WritingTransactionToElement For(Document document)
             => global_.TryGetValue(document, out var global) ? global : new WritingTransactionToElement(document);
@@ -58,14 +66,44 @@ namespace pelriVio.Revit.Common.DataStorage.SharedParameters
                     continue;
                 }
 
-                if (element.LookupParameter(name) is { } parameter)
-                    parameter.Set(value);
-                else
-                    element.NamedParameters[name] = new Parameter(value);
+                (element.LookupParameter(name) ?? AddParameter(element, name)).Set(value);
             }
 
             values_.Clear();
             return success;
+        }
+
+        /// <summary>
+        /// Binds the add-in's text parameter of that name to the element's category; Revit's shared
+        /// parameter file setting is the user's and is put back afterwards.
+        /// </summary>
+        private static Parameter AddParameter(Element element, string name)
+        {
+            var application = element.Document.Application;
+            var userFile = application.SharedParametersFilename;
+            try
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(SharedParameterFilePath));
+                if (!File.Exists(SharedParameterFilePath))
+                    File.WriteAllText(SharedParameterFilePath, string.Empty);
+                application.SharedParametersFilename = SharedParameterFilePath;
+                var groups = application.OpenSharedParameterFile().Groups;
+                var group = groups.get_Item("pelriVio") ?? groups.Create("pelriVio");
+                var definition = group.Definitions.get_Item(name)
+                    ?? group.Definitions.Create(new ExternalDefinitionCreationOptions(name, SpecTypeId.String.Text));
+
+                var bindings = element.Document.ParameterBindings;
+                var binding = bindings.get_Item(definition) as InstanceBinding ?? new InstanceBinding(new CategorySet());
+                binding.Categories.Insert(element.Category);
+                if (!bindings.ReInsert(definition, binding, GroupTypeId.General))
+                    bindings.Insert(definition, binding, GroupTypeId.General);
+            }
+            finally
+            {
+                application.SharedParametersFilename = userFile;
+            }
+
+            return element.LookupParameter(name);
         }
     }
 
