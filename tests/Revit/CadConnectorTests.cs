@@ -178,12 +178,13 @@ public class CadConnectorTests
     }
 
     /// <summary>
-    /// A request as the CAD program hands it over: the command and the node in the buffer; the answer's text, or null.
+    /// A request as the CAD program hands it over: the command and the node in a buffer of the size it
+    /// states; the answer's text, or null.
     /// </summary>
     private static unsafe string Request(UIApplication uiApp, string command, string node, int size = 4096)
     {
         _ = AddIn.Locator;
-        var buffer = new byte[size];
+        var buffer = new byte[4096];
         fixed (byte* start = buffer)
         {
             *(short*)start = (short)(2 + (command.Length + 1) * 2);
