@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.InteropServices;
 using Autodesk.Revit.DB;
 using pelriVio.Revit.CadWrapper;
@@ -915,6 +916,26 @@ internal unsafe partial class Module1
         }
         return result;
     }
+
+    /// <summary>
+    /// The family instances of the symbol, or of the preloaded symbol.
+    /// </summary>
+    internal static unsafe IList<Element> CollectSymbolElements(Document document, NativeSymbol* preloaded, NativeSymbol* symbol)
+        => new FilteredElementCollector(document).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
+            .Where(i => i.Symbol?.Name == new string(symbol->Name) || preloaded != null && i.Symbol?.Name == new string(preloaded->Name)).Cast<Element>().ToList();
+
+    /// <summary>
+    /// The family instances of the symbol, or whose type describes the valve.
+    /// </summary>
+    internal static unsafe IList<Element> CollectValveElements(Document document, NativeSymbol* symbol, NativeHandleWrapper* description)
+        => new FilteredElementCollector(document).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
+            .Where(i => i.Symbol?.Name == new string(symbol->Name) || i.Symbol?.LookupParameter("Description")?.AsString() == new string(description->Chars)).Cast<Element>().ToList();
+
+    /// <summary>
+    /// The title of the active model, as zero-terminated text.
+    /// </summary>
+    internal static unsafe NativeRecord232A* GetModelName(NativeRecord4C* window)
+        => (NativeRecord232A*)Marshal.StringToHGlobalUni(App.GetDocument()?.Title ?? string.Empty);
 
     internal static unsafe List<BuiltInCategory> GetMechanicalCategories()
     {

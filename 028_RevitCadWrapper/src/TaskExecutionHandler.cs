@@ -9,6 +9,7 @@ internal class TaskExecutionHandler : IExternalEventHandler
 {
     public UIApplication uiApplication;
     public Queue<Action<UIApplication>> pendingActions;
+    public System.Threading.Thread revitThread;
 
     /// <summary>
     /// Revit shows this name for the external event.
@@ -23,11 +24,12 @@ internal class TaskExecutionHandler : IExternalEventHandler
     }
 
     /// <summary>
-    /// Revit runs this on its API thread: keeps the application and runs the queued actions.
+    /// Revit runs this on its API thread: keeps the application and the thread, and runs the queued actions.
     /// </summary>
     public void Execute(UIApplication app)
     {
         uiApplication = app;
+        revitThread = System.Threading.Thread.CurrentThread;
         while (pendingActions.TryDequeue(out var action))
             action(app);
     }

@@ -2,7 +2,7 @@
 // and classes call but do not define. Strings, memory, errno and allocation are real (native
 // heap, zero-terminated UTF-16); what only the engine can do (its commands, dialogs, help,
 // updater and notifications) is recorded in Calls and written to the global log, never answered
-// with made-up results. The engine's data (its net classes) is not available: its lists are empty.
+// with made-up results. The engine's data (its net classes) is what the host or a test gives it.
 using System.Runtime.InteropServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
@@ -82,21 +82,36 @@ internal unsafe partial class Module1
     internal static void OnViewActivated(Document document) => Record($"ViewActivated {document.Title}");
     internal static void OnBeforeImport(Document document) => Record($"BeforeImport {document?.Title}");
     internal static void OnElementsModified(Document document, ICollection<ElementId> ids) => Record($"ElementsModified {string.Join(",", ids)}");
-    internal static string GetMessageText(NativeRecord16D* message) => (string)Record("Message");
+    /// <summary>
+    /// The text a message record carries: it begins with its zero-terminated text.
+    /// </summary>
+    internal static string GetMessageText(NativeRecord16D* message) => Text(*(char**)message);
 
     // Net classifications: a technical information record begins with its GUID and file name strings.
     internal static void SetActiveModule(NativeRecord8F.ModuleKind kind) => activeModule_ = kind;
 
     internal static NativeNetClassification ActiveNetClassification(NativeRecord8F.ModuleKind kind) => new() { Module = kind };
 
+    /// <summary>stand-in: the net classes the engine holds for each module, as GUID and file name.</summary>
+    internal static Dictionary<NativeRecord8F.ModuleKind, List<(string Guid, string FileName)>> NetClasses { get; } = new();
+
     /// <summary>
-    /// The list of the module's records, a count and the record pointers: empty, as the engine's
-    /// data is not available.
+    /// A new list of the module's records, a count and the record pointers.
     /// </summary>
     internal static NativeNetClassList LoadDataNetClassesFromDoc(NativeNetClassification classification)
     {
+        var classes = NetClasses.TryGetValue(classification.Module, out var given) ? given : new();
         var list = (long*)NativeMemory.AllocZeroed(16);
-        list[1] = (long)NativeMemory.Alloc((nuint)sizeof(IntPtr));
+        var records = (char***)NativeMemory.AllocZeroed((nuint)(Math.Max(1, classes.Count) * sizeof(IntPtr)));
+        for (var i = 0; i < classes.Count; i++)
+        {
+            records[i] = (char**)NativeMemory.AllocZeroed(176);
+            records[i][0] = Chars(classes[i].Guid);
+            records[i][1] = Chars(classes[i].FileName);
+        }
+
+        list[0] = classes.Count;
+        list[1] = (long)records;
         return new NativeNetClassList { List = (IntPtr)list };
     }
 
@@ -161,7 +176,6 @@ internal unsafe partial class Module1
     internal static int GetModuleCodeFromName(char* moduleName) => string.IsNullOrEmpty(Text(moduleName)) ? 0 : Text(moduleName).Aggregate(0, (code, c) => code * 31 + c);
     internal static int GetErrorNumber(char* fileName) => System.IO.File.Exists(Text(fileName)) ? 0 : 2;
     internal static NativeHandleWrapper* GetFirstHandle(OptionRecord* record) => (NativeHandleWrapper*)record;
-    internal static NativeRecord232A* GetModelName(NativeRecord4C* window) => (NativeRecord232A*)Chars(RevitCadWrapper.App.GetDocument()?.Title ?? string.Empty);
     internal static NativeRecord232A* GetEmptyModelName() => (NativeRecord232A*)emptyChars_;
 
     // Memory and errno.
@@ -204,17 +218,6 @@ internal unsafe partial class Module1
     internal static int GetCount(NativeEntryTable* entries) => entries->Count;
     internal static NativeRegistration* GetRegistrationTarget() => (NativeRegistration*)HelpMenu;
     internal static void SetRegistrationValue(NativeRegistration* target, uint value, bool enabled) => Record($"Registration {value} {enabled}");
-
-    /// <summary>
-    /// The family instances of the symbol; for a valve also those whose type describes the valve.
-    /// </summary>
-    internal static IList<Element> CollectSymbolElements(Document document, NativeSymbol* preloaded, NativeSymbol* symbol)
-        => new FilteredElementCollector(document).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
-            .Where(i => i.Symbol?.Name == Text(symbol->Name) || preloaded != null && i.Symbol?.Name == Text(preloaded->Name)).Cast<Element>().ToList();
-
-    internal static IList<Element> CollectValveElements(Document document, NativeSymbol* symbol, NativeHandleWrapper* description)
-        => new FilteredElementCollector(document).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
-            .Where(i => i.Symbol?.Name == Text(symbol->Name) || i.Symbol?.LookupParameter("Description")?.AsString() == Text(description->Chars)).Cast<Element>().ToList();
 
     // Records the engine only passes around: nothing to do on this side.
     internal static void SetSessionRange(NativeRecord40B* session, long start, long end) { }

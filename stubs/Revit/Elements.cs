@@ -45,6 +45,7 @@ namespace Autodesk.Revit.DB
         /// <summary>stand-in: the element's geometry.</summary>
         public GeometryElement Geometry { get; set; }
 
+        public static ChangeType GetChangeTypeAny() => new();
         public ElementId GetTypeId() => TypeId;
         public Parameter get_Parameter(BuiltInParameter parameterId) => Parameters.TryGetValue(parameterId, out var parameter) ? parameter : null;
         public Parameter LookupParameter(string name)

@@ -51,25 +51,48 @@ namespace Autodesk.Revit.DB
         string GetUpdaterName();
     }
 
+    /// <summary>
+    /// A kind of change that triggers an updater; the stand-in's changes are of any kind.
+    /// </summary>
+    public class ChangeType
+    {
+    }
+
+    /// <summary>
+    /// The registered updaters and their triggers; an updater runs only for the changed elements its
+    /// triggers match, as Revit runs it.
+    /// </summary>
     public static class UpdaterRegistry
     {
         private static readonly Dictionary<Guid, IUpdater> updaters_ = new();
+        private static readonly Dictionary<Guid, List<ElementFilter>> triggers_ = new();
 
         public static void RegisterUpdater(IUpdater updater)
         {
             if (!updaters_.TryAdd(updater.GetUpdaterId().UpdaterGuid, updater))
                 throw new ArgumentException("The updater is already registered.", nameof(updater));
+            triggers_[updater.GetUpdaterId().UpdaterGuid] = new();
         }
 
         public static bool IsUpdaterRegistered(UpdaterId id) => updaters_.ContainsKey(id.UpdaterGuid);
 
-        public static void UnregisterUpdater(UpdaterId id) => updaters_.Remove(id.UpdaterGuid);
+        public static void AddTrigger(UpdaterId id, ElementFilter filter, ChangeType change)
+        {
+            if (!triggers_.TryGetValue(id.UpdaterGuid, out var triggers))
+                throw new ArgumentException("The updater is not registered.", nameof(id));
+            triggers.Add(filter);
+        }
 
         /// <summary>stand-in: Revit runs the registered updaters after elements of the document changed.</summary>
         public static void ElementsModified(Document document, ICollection<ElementId> modifiedElementIds)
         {
-            foreach (var updater in updaters_.Values.ToList())
-                updater.Execute(new UpdaterData(document, modifiedElementIds));
+            foreach (var (guid, updater) in updaters_.ToList())
+            {
+                var triggered = modifiedElementIds
+                    .Where(id => document.GetElement(id) is { } element && triggers_[guid].Any(filter => filter.PassesFilter(element))).ToList();
+                if (triggered.Count > 0)
+                    updater.Execute(new UpdaterData(document, triggered));
+            }
         }
     }
 

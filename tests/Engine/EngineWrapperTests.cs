@@ -87,6 +87,16 @@ public unsafe class EngineWrapperTests
         Assert.Same(uiApp, application);
         Assert.True(dispatcher.BeginInvoke(ran.Add));
         Assert.Equal(2, ran.Count);
+
+        var threads = new List<Thread>();
+        var answered = true;
+        var worker = new Thread(() => answered = dispatcher.BeginInvoke(_ => threads.Add(Thread.CurrentThread)));
+        worker.Start();
+        worker.Join();
+        Assert.False(answered);
+        Assert.Empty(threads);
+        Assert.Equal(1, ExternalEvent.RunPending(uiApp));
+        Assert.Equal(new[] { Thread.CurrentThread }, threads);
         Assert.Contains("[NetCalc] Command DT_AnalyseHeating Analyse all",
             File.ReadAllText(Directory.GetFiles(Path.Combine(AddIn.AppData, "pelriVio", "Logs"), "pelriVio_*.log").Single()));
     }
@@ -236,6 +246,28 @@ public unsafe class EngineWrapperTests
         Assert.True(info != new TecInfo((NativeRecord176B*)other));
         Assert.False(info == null);
         Assert.Equal("#:", new TecInfo((NativeRecord176B*)other).SerializationKey);
-        Assert.Empty(new NetClassification(ModuleType.AnalyseHeating).GetTecInfos());
+    }
+
+    [Fact]
+    public void NetClassesGivenToTheEngineComeBackForTheirModuleOnly()
+    {
+        Module1.NetClasses[NativeRecord8F.ModuleKind.DT_AnalyseHeating] = new() { ("abc", "H"), ("def", "H") };
+
+        Assert.Equal(new[] { "#H:abc", "#H:def" }, new NetClassification(ModuleType.AnalyseHeating).GetTecInfos().Select(t => t.SerializationKey));
+        Assert.Empty(new NetClassification(ModuleType.AnalyseGas).GetTecInfos());
+    }
+
+    [Fact]
+    public void ChangeOfAPipeReachesTheLabelUpdaterAndOfAWallDoesNot()
+    {
+        var (document, _) = Model();
+        var pipe = document.AddElement(new Pipe { Category = Category.GetCategory(document, BuiltInCategory.OST_PipeCurves) });
+        var wall = document.AddElement(new Wall { Category = Category.GetCategory(document, BuiltInCategory.OST_Walls) });
+        var before = Module1.Calls.Count;
+
+        UpdaterRegistry.ElementsModified(document, new[] { pipe.Id, wall.Id });
+        UpdaterRegistry.ElementsModified(document, new[] { wall.Id });
+
+        Assert.Equal(new[] { $"ElementsModified {pipe.Id}" }, Module1.Calls.Skip(before).Where(c => c.StartsWith("ElementsModified")));
     }
 }

@@ -65,7 +65,11 @@ namespace RevitCadWrapper
 
             var labelUpdater = new LabelUpdater(application.ActiveAddInId);
             if (!UpdaterRegistry.IsUpdaterRegistered(labelUpdater.GetUpdaterId()))
+            {
                 UpdaterRegistry.RegisterUpdater(labelUpdater);
+                // Revit calls the updater for any change of an element whose labels the engine keeps.
+                UpdaterRegistry.AddTrigger(labelUpdater.GetUpdaterId(), new ElementMulticategoryFilter(Module1.GetTagCategories()), Element.GetChangeTypeAny());
+            }
 
             Module1.InitCad();
 
