@@ -1,4 +1,5 @@
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.DirectContext3D;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.UI;
@@ -128,19 +129,30 @@ public class CadWrapperTests
         Assert.Equal(ElementId.InvalidElementId, view.GetElementOverrides(pipe.Id).SurfaceForegroundPatternId);
     }
 
-    [Fact]
-    public void LocationHighlightsReachTheMarkerServiceAndNavigationTheDesktop()
+    private static List<XYZ> DrawnPoints(View view)
     {
-        var markers = (LocationMarkerService)AddIn.Locator.GetExportedValue<ILocationMarkerService>();
-        var uiDocument = new UIDocument(new Document());
+        DrawContext.Flushed.Clear();
+        DrawContext.DrawView(view, DisplayStyle.Shading);
+        return DrawContext.Flushed.SelectMany(f => f.Indices.Indices.Select(i => f.Vertices.Vertices[i].Position)).ToList();
+    }
 
-        Assert.True(CadFramework.AddLocationHighlight(uiDocument, new XYZ(1, 2, 3), "High"));
-        var marker = Assert.Single(markers.GetLocationMarkers(uiDocument.Document));
-        Assert.Equal(2, marker.LocationPoint.Y);
-        Assert.EndsWith(Path.Combine("Support", "Resources", "IssueIconHigh_32.bmp"), marker.ImagePath);
+    [Fact]
+    public void LocationHighlightsAreDrawnInTheirDocumentUntilRemovedAndNavigationReachesTheDesktop()
+    {
+        _ = AddIn.Locator;
+        var uiDocument = new UIDocument(new Document());
+        var view = uiDocument.Document.AddElement(new View());
+        var point = new XYZ(1, 2, 3);
+
+        Assert.True(CadFramework.AddLocationHighlight(uiDocument, point, "High"));
+        var drawn = DrawnPoints(view);
+        Assert.Equal(new[] { PrimitiveType.LineList, PrimitiveType.TriangleList }, DrawContext.Flushed.Select(f => f.PrimitiveType));
+        Assert.Contains(drawn, p => p.IsAlmostEqualTo(point));
+        Assert.All(drawn, p => Assert.InRange(p.DistanceTo(point), 0, 2));
+        Assert.Empty(DrawnPoints(new Document().AddElement(new View())));
 
         CadFramework.RemoveHighlights(uiDocument);
-        Assert.Empty(markers.GetLocationMarkers(uiDocument.Document));
+        Assert.Empty(DrawnPoints(view));
 
         CadFramework.NavigateToReportsTab();
         Assert.Equal(new Guid("AD4A2BEF-1F36-4E2D-AA51-0AE58E69236A"), ((DesktopService)AddIn.Locator.GetExportedValue<IDesktopService>()).ActiveTab);
