@@ -1,6 +1,7 @@
 // Stand-in for the Revit API (Autodesk.Revit.DB and its Architecture, Mechanical, Plumbing,
 // Electrical, Structure, Fabrication and Creation namespaces): model elements, MEP connectors,
-// locations and shared parameter definitions. Elements hold their values.
+// locations, shared parameter files (kept on disk) and the parameters bound to categories.
+// Elements hold their values.
 using System.Collections;
 
 namespace Autodesk.Revit.DB
