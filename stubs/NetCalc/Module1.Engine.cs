@@ -2,7 +2,7 @@
 // and classes call but do not define. Strings, memory, errno and allocation are real (native
 // heap, zero-terminated UTF-16); what only the engine can do (its commands, dialogs, help,
 // updater and notifications) is recorded in Calls and written to the global log, never answered
-// with made-up results. The engine's data (its net classes) is what the host or a test gives it.
+// with made-up results. The engine's data (its net classes) is what it is given (NetClasses).
 using System.Runtime.InteropServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
