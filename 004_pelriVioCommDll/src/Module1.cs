@@ -76,6 +76,7 @@ public partial class CatalogInfoEnumerator : System.Collections.Generic.IEnumera
   private unsafe void Destruct()
   {
     Module1.delete(this.pos_, 8uL);
+    this.pos_ = null;
     GC.KeepAlive(this);
   }
 
@@ -391,6 +392,7 @@ public partial class ProAttributeEnumerator : System.Collections.Generic.IEnumer
   private unsafe void Destruct()
   {
     Module1.delete(this.pos_, 8uL);
+    this.pos_ = null;
     GC.KeepAlive(this);
   }
 
@@ -473,6 +475,7 @@ public partial class ProNodeEnumerator : System.Collections.Generic.IEnumerator<
   private unsafe void Destruct()
   {
     Module1.delete(this.pos_, 8uL);
+    this.pos_ = null;
     GC.KeepAlive(this);
   }
 
@@ -827,6 +830,7 @@ public class ProNode : System.IDisposable
       {
         Module1.__delDtr(temp);
         Module1.delete(temp, 120uL);
+        this.pimpl_ = null;
       }
     }
     GC.KeepAlive(this);

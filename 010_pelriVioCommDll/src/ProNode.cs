@@ -35,6 +35,7 @@ namespace pelriVio.CommDll
                     // stay in this order.
                     Module1.je(ptr);
                     Module1.delete((void*)ptr, 120ul);
+                    pimpl_ = null;
                 }
             }
 

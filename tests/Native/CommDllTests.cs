@@ -99,6 +99,9 @@ public unsafe class CommDllTests
         Assert.Equal(2, new CatalogInfoEnumerable(List<CatalogInfoList>((IntPtr)1, (IntPtr)2)).Count());
 
         using (var owned = new ProNode(pipe, true))
+        {
             Assert.Equal("Pipe", owned.Name);
+            owned.Dispose();
+        }
     }
 }

@@ -12,6 +12,7 @@ public class GeometryTests
     {
         using var octree = new Octree(3, Box());
         Assert.Equal(8, octree.Resolution);
+        octree.Dispose();
         using var flat = new Octree(0, Box());
         Assert.Equal(1, flat.Resolution);
     }

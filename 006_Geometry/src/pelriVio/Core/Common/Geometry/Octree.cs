@@ -41,6 +41,7 @@ public sealed class Octree : IDisposable
         {
             Module1.bgm((OctreeNodeHandle*)current);
             Module1.b(current, 64ul);
+            this.handle = null;
         }
         GC.KeepAlive(this);
     }

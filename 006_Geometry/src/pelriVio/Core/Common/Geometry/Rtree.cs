@@ -15,6 +15,7 @@ public sealed class RTree : IDisposable
         {
             Module1.a(current, current);
             Module1.b(current, 32ul);
+            this.handle = null;
         }
         GC.KeepAlive(this);
     }
