@@ -152,11 +152,11 @@ namespace pelriVio.BCF
                 // Delete viewpoints without guid
                 if (issue?.Viewpoints != null)
                 {
-                    // The trigger is an empty or null Guid. The filter below only drops null
-                    // Guids. An emptied array becomes null.
+                    // Viewpoints with an empty or null Guid are dropped. An emptied array
+                    // becomes null.
                     if (issue.Viewpoints.Any(v => string.IsNullOrEmpty(v.Guid)))
                     {
-                        var viewpoints = issue.Viewpoints.Where(v => v.Guid != null).ToArray();
+                        var viewpoints = issue.Viewpoints.Where(v => !string.IsNullOrEmpty(v.Guid)).ToArray();
                         issue.Viewpoints = (viewpoints.Length == 0) ? null : viewpoints;
                     }
                 }
@@ -288,7 +288,9 @@ namespace pelriVio.BCF
                 reindexed.Add(issue);
             }
 
-            container = reindexed;
+            container.Clear();
+            foreach (var issue in reindexed.Issues)
+                container.Add(issue);
         }
         
 

@@ -121,11 +121,10 @@ namespace pelriVio.BCF
 								{
 									using (var snippetStream = archive.GetIssueStream(directoryId, snippet.Reference))
 									{
-										// This continue skips issues_.Add, so an internal snippet
-										// whose file is absent drops the whole issue.
-										if (snippetStream == null)
-											continue;
-										snippet.InternalSerializableSnippet = new XmlSerializer(type).Deserialize(snippetStream);
+										// An internal snippet whose file is absent is left unread;
+										// the issue is still added.
+										if (snippetStream != null)
+											snippet.InternalSerializableSnippet = new XmlSerializer(type).Deserialize(snippetStream);
 									}
 								}
 								catch (Exception)
@@ -246,6 +245,7 @@ namespace pelriVio.BCF
 							}
 							catch (Exception)
 							{
+								throw;
 							}
 						}
 					}
@@ -291,14 +291,14 @@ namespace pelriVio.BCF
 		void PurgeDeletedIssues(ZipArchive archive)
 		{
 			// ToDictionary throws on duplicate topic GUIDs and on a null Topic.
-			var issuesDict = Issues.ToDictionary(i => i.Topic.Guid, i => i);
+			var issuesDict = Issues.ToDictionary(i => i.Topic.Guid, i => i, StringComparer.OrdinalIgnoreCase);
 			var entriesToDelete = archive.Entries.ToList();
 			foreach (var entry in entriesToDelete)
 			{
 				var dirName = Path.GetDirectoryName(entry.FullName);
 				var guid = new Guid();
-				// Keys are compared as strings, so a folder name that differs only in case from
-				// Topic.Guid is deleted.
+				// Keys are compared as strings, ignoring case, so a folder name that differs only
+				// in case from Topic.Guid is kept.
 				if (string.IsNullOrEmpty(dirName) || !Guid.TryParse(dirName, out guid) || issuesDict.ContainsKey(dirName))
 					continue;
 				entry.Delete();

@@ -106,7 +106,7 @@ public class BcfTests
     }
 
     [Fact]
-    public void InternalSnippetIsReadThroughTheTypeMapAndAMissingOneDropsTheIssue()
+    public void InternalSnippetIsReadThroughTheTypeMapAndAMissingOneKeepsTheIssue()
     {
         var snippet = """<BimSnippet SnippetType="Note" isExternal="false"><Reference>note.xml</Reference><ReferenceSchema>note.xsd</ReferenceSchema></BimSnippet>""";
         var container = new MarkupContainer();
@@ -116,8 +116,9 @@ public class BcfTests
             ($"{TopicB}/markup.bcf", MarkupXml(TopicB, "B", 1, snippet))),
             new Dictionary<string, Type> { ["Note"] = typeof(Note) });
 
-        var issue = Assert.Single(container.Issues);
-        Assert.Equal("hello", ((Note)issue.Topic.BimSnippet.InternalSerializableSnippet).Text);
+        Assert.Equal(2, container.Issues.Count);
+        Assert.Equal("hello", ((Note)container.Issues.Single(i => i.Topic.Guid == TopicA).Topic.BimSnippet.InternalSerializableSnippet).Text);
+        Assert.Null(container.Issues.Single(i => i.Topic.Guid == TopicB).Topic.BimSnippet.InternalSerializableSnippet);
     }
 
     [Fact]
@@ -142,6 +143,14 @@ public class BcfTests
         using (var archive = ZipFile.OpenRead(path))
             Assert.DoesNotContain(archive.Entries, e => e.FullName.StartsWith(TopicA));
         Assert.Equal(TopicB, Assert.Single(new MarkupContainer(path).Issues).Topic.Guid);
+
+        using (var archive = ZipFile.Open(path, ZipArchiveMode.Update))
+            archive.CreateEntry($"{TopicB}/note.xml");
+        var upperCase = new MarkupContainer(path);
+        upperCase.Issues.Single().Topic.Guid = TopicB.ToUpperInvariant();
+        upperCase.Save(path);
+        using (var archive = ZipFile.OpenRead(path))
+            Assert.Contains(archive.Entries, e => e.FullName == $"{TopicB}/note.xml");
     }
 
     private static Markup Issue(string guid, DateTime modified, string title = "T") => new()
