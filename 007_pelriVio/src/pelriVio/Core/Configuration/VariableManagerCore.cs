@@ -98,7 +98,7 @@ namespace pelriVio.Core.Configuration
                 var typedValue = (DateTime)(object)value;
                 // Invariant DateTime text has no time-zone marker, so the Kind of the value is not
                 // kept across a write and a read.
-                var actualValue = typedValue.ToString(CultureInfo.InvariantCulture);
+                var actualValue = typedValue.ToString("yyyy-MM-dd'T'HH:mm:ss.fffffff", CultureInfo.InvariantCulture);
                 return SetStringValue(key, actualValue);
             }
 
@@ -347,7 +347,7 @@ namespace pelriVio.Core.Configuration
 
         private Boolean SetValue(String key, DateTime value)
         {
-            var actualValue = value.ToString(CultureInfo.InvariantCulture);
+            var actualValue = value.ToString("yyyy-MM-dd'T'HH:mm:ss.fffffff", CultureInfo.InvariantCulture);
             return SetStringValue(key, actualValue);
         }
 

@@ -209,7 +209,7 @@ namespace pelriVio.Core.Configuration
         {
             // The invariant format drops the DateTimeKind, so a UTC and a local time with the same
             // clock reading are stored identically.
-            bool result = SetValue(key, value.ToString(CultureInfo.InvariantCulture));
+            bool result = SetValue(key, value.ToString("yyyy-MM-dd'T'HH:mm:ss.fffffff", CultureInfo.InvariantCulture));
 
             GC.KeepAlive(this);
 
