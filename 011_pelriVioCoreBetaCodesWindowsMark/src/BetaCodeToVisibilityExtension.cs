@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.CompilerServices;
 using System.Waf;
 using System.Windows;
 using System.Windows.Markup;
@@ -11,6 +12,11 @@ public sealed class BetaCodeToVisibilityExtension : MarkupExtension
     private DependencyObject? targetObject_;
     private DependencyProperty? targetProperty_;
 
+    /// <summary>
+    /// Each target element keeps its extensions alive, as the service holds them only weakly.
+    /// </summary>
+    private static readonly ConditionalWeakTable<DependencyObject, List<BetaCodeToVisibilityExtension>> targetExtensions_ = new();
+
     public bool ReadyForTesting { get; set; } = false;
     public bool Inverse         { get; set; } = false;
     
@@ -20,7 +26,7 @@ public sealed class BetaCodeToVisibilityExtension : MarkupExtension
     }
     
     /// <summary>
-    /// The subscription is removed only here, so the service's event keeps this instance alive;
+    /// The service's event holds this instance weakly, so it is collected with its target element;
     /// failures while the locator is torn down are swallowed.
     /// </summary>
     ~BetaCodeToVisibilityExtension()
@@ -41,6 +47,8 @@ public sealed class BetaCodeToVisibilityExtension : MarkupExtension
 		// cast yields null when the target is not a DependencyObject.
 		targetObject_ = valueTarget!.TargetObject as DependencyObject;
 		targetProperty_ = valueTarget!.TargetProperty as DependencyProperty;
+		if (targetObject_ != null)
+			targetExtensions_.GetOrCreateValue(targetObject_).Add(this);
 
         return GetVisibility();
     }
@@ -65,7 +73,7 @@ public sealed class BetaCodeToVisibilityExtension : MarkupExtension
         {
             var betaCodeService = pelriVio.Core.DependencyInjection.Locator.Instance.GetExportedValue<IBetaCodeService>();
             if (betaCodeService != null)
-                betaCodeService.BetaCodesChanged += OnBetaCodesChanged;
+                WeakEventManager<IBetaCodeService, EventArgs>.AddHandler(betaCodeService, nameof(IBetaCodeService.BetaCodesChanged), OnBetaCodesChanged);
         }
     }
     
@@ -77,7 +85,7 @@ public sealed class BetaCodeToVisibilityExtension : MarkupExtension
             {
                 var betaCodeService = pelriVio.Core.DependencyInjection.Locator.Instance.GetExportedValue<IBetaCodeService>();
 				if (betaCodeService != null)
-					betaCodeService.BetaCodesChanged -= OnBetaCodesChanged;
+					WeakEventManager<IBetaCodeService, EventArgs>.RemoveHandler(betaCodeService, nameof(IBetaCodeService.BetaCodesChanged), OnBetaCodesChanged);
 			}
             catch { }
         }
