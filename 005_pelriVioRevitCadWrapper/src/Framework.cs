@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using Color = System.Drawing.Color;
 
 namespace pelriVio.Revit.CadWrapper
 {
