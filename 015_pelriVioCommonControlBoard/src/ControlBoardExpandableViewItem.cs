@@ -69,7 +69,7 @@ namespace pelriVio.Common.ControlBoard
         public object Content => IsExpanded || lazyContent_.IsValueCreated ? lazyContent_.Value : null;
 
         /// <inheritdoc />
-        public bool IsMaximizable => false;
+        public virtual bool IsMaximizable => false;
 
         /// <inheritdoc />
         public bool IsExpanded

@@ -25,11 +25,8 @@ namespace pelriVio.Common.ControlBoard
             System.ComponentModel.PropertyChangedEventManager.AddHandler(this, OnIsExpandedChanged, nameof(IsExpanded));
         }
 
-        /// <summary>
-        /// Hides the base member, so code typed as the base class or the interface still reads
-        /// false.
-        /// </summary>
-        public new bool IsMaximizable => true;
+        /// <inheritdoc />
+        public override bool IsMaximizable => true;
 
         /// <summary>
         /// The maximized state of this view.

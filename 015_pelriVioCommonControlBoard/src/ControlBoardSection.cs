@@ -77,7 +77,13 @@ namespace pelriVio.Common.ControlBoard
         public IControlBoardItem MaximizedItem
         {
             get => maximizedItem_;
-            set => SetProperty(ref maximizedItem_, value);
+            set
+            {
+                // A newly maximized item moves the one maximized before it back to Scroll.
+                if (value != null && maximizedItem_ != null && maximizedItem_ != value && maximizedItem_.Placement == ControlBoardItemPlacement.Maximized)
+                    maximizedItem_.Placement = ControlBoardItemPlacement.Scroll;
+                SetProperty(ref maximizedItem_, value);
+            }
         }
 
         public object ImageSource
@@ -133,9 +139,13 @@ namespace pelriVio.Common.ControlBoard
         }
 
         /// <summary>
-        /// MaximizedItem is not cleared here.
+        /// MaximizedItem is cleared as well.
         /// </summary>
-        public void RemoveAllItems() => allItems_.Clear();
+        public void RemoveAllItems()
+        {
+            allItems_.Clear();
+            MaximizedItem = null;
+        }
 
         private void OnItemFilterChanged(object sender, EventArgs e)
         {
