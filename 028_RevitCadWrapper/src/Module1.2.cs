@@ -89,9 +89,12 @@ internal unsafe partial class Module1
         return false;
     }
 
+    /// <summary>
+    /// The label standards shipped in the program's folder, beside this assembly.
+    /// </summary>
     internal static unsafe string GetStandardsFolder(bool imperial, ResourceSource* familyName)
     {
-        return @"D:\_perforceWs\Main_ws\BIN\ProgCS\Rohrnetz Heating\User-standards\LabelsRevit\2017\";
+        return System.IO.Path.Combine(System.IO.Path.GetDirectoryName(typeof(Module1).Assembly.Location), "User-standards", "LabelsRevit", "2017") + System.IO.Path.DirectorySeparatorChar;
         // Must end with a backslash!
     }
 
@@ -227,22 +230,22 @@ internal unsafe partial class Module1
     }
 
     /// <summary>
-    /// True when any two of the three connector Z axes have a dot product of exactly 1, meaning
-    /// they point the same way. Opposite axes give -1 and do not count.
+    /// True when any two of the three connector Z axes have a dot product of 1, within
+    /// MathUtils.Tolerance, meaning they point the same way. Opposite axes give -1 and do not count.
     /// </summary>
     internal static unsafe bool AreConnectorsAligned(AlignmentContext* owner, Connector* start_p, Connector* end_p, Connector* middle_conn_p)
     {
         XYZ z_dir_start = start_p->CoordinateSystem.BasisZ;
         XYZ z_dir_end = end_p->CoordinateSystem.BasisZ;
-        if (z_dir_start.DotProduct(z_dir_end) == 1)
+        if (pelriVio.Core.Common.MathUtils.IsAlmostZero(z_dir_start.DotProduct(z_dir_end) - 1))
             return true;
 
         XYZ z_middle_dir = middle_conn_p->CoordinateSystem.BasisZ;
 
-        if (z_dir_start.DotProduct(z_middle_dir) == 1)
+        if (pelriVio.Core.Common.MathUtils.IsAlmostZero(z_dir_start.DotProduct(z_middle_dir) - 1))
             return true;
 
-        if (z_dir_end.DotProduct(z_middle_dir) == 1)
+        if (pelriVio.Core.Common.MathUtils.IsAlmostZero(z_dir_end.DotProduct(z_middle_dir) - 1))
             return true;
 
         return false;

@@ -424,10 +424,10 @@ internal unsafe partial class Module1
             IEnumerator<ElementId> enumerator = selectedIds.GetEnumerator();
             enumerator.MoveNext();
             ElementId selectedId = enumerator.Current;
-            // The string memory comes from the unmanaged HGlobal heap and this method never frees
-            // it.
+            // AssignString copies the text, so the HGlobal string is freed after it.
             IntPtr text = Marshal.StringToHGlobalUni(selectedId.ToString());
             AssignString(target, (char*)text.ToPointer());
+            Marshal.FreeHGlobal(text);
             // The id is written into target before this check, so target is changed even when the
             // result is false.
             return selectedId != ElementId.InvalidElementId;
@@ -465,10 +465,11 @@ internal unsafe partial class Module1
             resultId = picked.Id;
         }
 
-        // Like the single-selection case, the HGlobal string is handed to AssignString and not
-        // freed here.
+        // Like the single-selection case, the HGlobal string is freed once AssignString has
+        // copied it.
         IntPtr text = Marshal.StringToHGlobalUni(resultId.ToString());
         AssignString(target, (char*)text.ToPointer());
+        Marshal.FreeHGlobal(text);
         return true;
     }
 

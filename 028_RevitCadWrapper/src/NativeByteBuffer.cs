@@ -7,6 +7,7 @@ internal class NativeByteBuffer : NativeResourceBase, IDisposable
     private unsafe void ReleaseBuffer()
     {
         Module1.FreeMemory(buffer);
+        buffer = null;
     }
 
     /// <summary>

@@ -16,6 +16,7 @@ internal class NativeHandleOwner : IDisposable
         {
             Module1.DestroyNativeObject((NativeObject*)current);
             Module1.FreeNativeMemory(current, 64ul);
+            block = null;
         }
     }
 

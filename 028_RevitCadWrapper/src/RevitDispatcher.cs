@@ -1,6 +1,6 @@
 using System;
 using System.Waf.Foundation;
-using System.Collections.Generic;
+using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Threading;
 
@@ -80,7 +80,7 @@ internal partial class RevitDispatcher : IExtensionModuleController, IRevitDispa
         // The handler and its queue must exist before ExternalEvent.Create, which takes the
         // handler.
         _RevitDispatcher = new TaskExecutionHandler();
-        var ActionQueue = new Queue<Action<UIApplication>>();
+        var ActionQueue = new ConcurrentQueue<Action<UIApplication>>();
         _RevitDispatcher.pendingActions = ActionQueue;
         _ExternalEvent = ExternalEvent.Create(_RevitDispatcher);
         

@@ -1,5 +1,5 @@
 using System;
-using System.Collections.Generic;
+using System.Collections.Concurrent;
 using Autodesk.Revit.UI;
 
 /// <summary>
@@ -8,7 +8,7 @@ using Autodesk.Revit.UI;
 internal class TaskExecutionHandler : IExternalEventHandler
 {
     public UIApplication uiApplication;
-    public Queue<Action<UIApplication>> pendingActions;
+    public ConcurrentQueue<Action<UIApplication>> pendingActions;
     public System.Threading.Thread revitThread;
 
     /// <summary>

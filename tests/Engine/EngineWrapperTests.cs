@@ -99,6 +99,20 @@ public unsafe class EngineWrapperTests
         Assert.Equal(new[] { Thread.CurrentThread }, threads);
         Assert.Contains("[NetCalc] Command DT_AnalyseHeating Analyse all",
             File.ReadAllText(Directory.GetFiles(Path.Combine(AddIn.AppData, "pelriVio", "Logs"), "pelriVio_*.log").Single()));
+
+        var handler = new TaskExecutionHandler { pendingActions = new() };
+        var queued = 0;
+        var delayed = new AsyncInvokeWorker(handler, 0, _ => queued++);
+        var sender = new Thread(() =>
+        {
+            for (var i = 0; i < 20000; i++)
+                delayed.Run();
+        });
+        sender.Start();
+        while (sender.IsAlive)
+            handler.Execute(uiApp);
+        handler.Execute(uiApp);
+        Assert.Equal(20000, queued);
     }
 
     [Fact]
@@ -122,6 +136,10 @@ public unsafe class EngineWrapperTests
         Assert.Equal(pipe.Id.ToString(), Text(target));
         uiApp.ActiveUIDocument.Selection.Picks.Enqueue(null);
         Assert.False(Module1.PickElementIntoString(null, &prompt, &target));
+
+        Assert.Same(document, App.GetDocument());
+        uiApp.ActiveUIDocument = null;
+        Assert.Null(App.GetDocument());
     }
 
     [Fact]
@@ -150,6 +168,7 @@ public unsafe class EngineWrapperTests
         Assert.True(Module1.FamilyExists(null, &family));
         family = Handle("Valve DN65");
         Assert.False(Module1.FamilyExists(null, &family));
+        Assert.StartsWith(Path.GetDirectoryName(typeof(App).Assembly.Location), Module1.GetStandardsFolder(false, null));
         var level = Handle(levels[2].Id.ToString());
         Assert.Equal(1, Module1.GetLevelIndex(null, &level));
     }
@@ -195,6 +214,10 @@ public unsafe class EngineWrapperTests
         Assert.Equal(90, Module1.GetElementAngle(elbow, XYZ.Zero, XYZ.Zero), 9);
         Assert.Equal(-1, Module1.GetElementAngle(straight, XYZ.Zero, XYZ.Zero));
         Assert.Equal(45, Module1.GetElementAngle(tee, XYZ.Zero, XYZ.Zero), 9);
+        Connector start = Connector(new XYZ(1, 1, 0).Normalize()), end = Connector(new XYZ(1, 1, 0).Normalize()), middle = Connector(XYZ.BasisZ);
+        Assert.True(Module1.AreConnectorsAligned(null, &start, &end, &middle));
+        end = Connector(new XYZ(-1, -1, 0).Normalize());
+        Assert.False(Module1.AreConnectorsAligned(null, &start, &end, &middle));
 
         var reducer = Fitting(document, PartType.Undefined, Connector(XYZ.BasisX.Negate(), XYZ.Zero, 0.5), Connector(XYZ.BasisX, new XYZ(2, 0, 0), 0.25));
         Connector first = null, second = null;

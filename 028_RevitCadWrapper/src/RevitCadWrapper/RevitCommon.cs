@@ -162,9 +162,8 @@ namespace RevitCadWrapper
 
         public static Document? GetDocument()
         {
-            // Returns null when no UI application is set, but this throws if one is set and no
-            // document is active.
-            return m_uiApp?.ActiveUIDocument.Document;
+            // Returns null when no UI application is set or no document is active.
+            return m_uiApp?.ActiveUIDocument?.Document;
         }
 
         private static List<ManagedDialogWrapper>? m_reactOnPickFirstModified = null;
