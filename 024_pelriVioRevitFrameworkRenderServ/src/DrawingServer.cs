@@ -96,6 +96,10 @@ internal class DrawingServer : Autodesk.Revit.DB.DirectContext3D.IDirectContext3
             if (meshProvider.RequiresCameraChangePass)
                 this.viewDirection = view.ViewDirection;
 
+            // Starts at the current zoom, so the next render at the same zoom needs no rebuild.
+            var rect = DrawContext.GetClipRectangle();
+            this.zoomScale = DrawContext.GetCamera().HorizontalExtent / (rect.Right - rect.Left);
+
             FormatBits = VertexFormatBits.PositionColored;
             VertexFormat = new VertexFormat(FormatBits);
             EffectInstance = new EffectInstance(FormatBits);
